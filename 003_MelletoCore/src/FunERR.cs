@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Web;
+
+namespace Melleto.Core
+{
+    public class FunERR {
+        /// <summary>
+        /// A 404 HttpException is answered with the theme's Error404 page. Every other error is
+        /// logged to a daily file and answered with Error500.
+        /// </summary>
+        public void Save(Exception sError) {
+            HttpException oError = sError as HttpException;
+            HttpResponse oResponse = HttpContext.Current.Response;
+            string fileName;
+            // The code is read from the outer exception before line 259 unwraps it, because the
+            // base exception may no longer be the HttpException.
+            if (oError != null && oError.GetHttpCode() == 404) {
+                fileName = Path.Combine(Path.Combine(SiteDat.Router, "Themes"), "Error404.htm");
+                oResponse.Clear();
+                oResponse.StatusCode = 404;
+                if (File.Exists(fileName))
+                    oResponse.TransmitFile(fileName);
+                else
+                    oResponse.Write("页面不存在");
+                oResponse.End();
+                return;
+            }
+            sError = sError.GetBaseException();
+            // Logs go into one folder per month (yyMM) holding one file per day (yyyyMMdd).
+            string newfile = Path.Combine(Path.Combine(SiteDat.Router, "Errors"), "month_" + DateTime.Now.ToString("yyMM"));
+            if (!Directory.Exists(newfile))
+                Directory.CreateDirectory(newfile);
+            string fileurl = String.Format("Err_{0}.txt", DateTime.Now.ToString("yyyyMMdd"));
+            string filename = Path.Combine(newfile, fileurl);
+            StreamWriter objWriter = null;
+            if (File.Exists(filename))
+                objWriter = File.AppendText(filename);
+            else
+                objWriter = new StreamWriter(filename);
+            // Each entry starts with a blank line and the time, then records the URL, client
+            // address, user agent, message and stack trace.
+            objWriter.WriteLine("\r\n========== {0} ==========", DateTime.Now.ToString("HH:mm:ss"));
+            objWriter.WriteLine("URL: {0}", HttpContext.Current.Request.Url.ToString());
+            objWriter.WriteLine("UIP: {0}", HttpContext.Current.Request.UserHostAddress);
+            objWriter.WriteLine("AGE: {0}", HttpContext.Current.Request.UserAgent);
+            objWriter.WriteLine("MSG: {0}", sError.Message);
+            objWriter.WriteLine("STC:\r\n{0}", sError.StackTrace);
+            objWriter.WriteLine("=====================");
+            objWriter.Flush();
+            objWriter.Close();
+            fileName = Path.Combine(Path.Combine(SiteDat.Router, "Themes"), "Error500.htm");
+            oResponse.Clear();
+            if (File.Exists(fileName))
+                oResponse.TransmitFile(fileName);
+            else
+                oResponse.Write("系统发生错误");
+            oResponse.End();
+        }
+    }
+}
