@@ -23,7 +23,7 @@ namespace Melleto.Web.Adm {
             // list disagree on the page count.
             var atl = atm.SelectAttach(SiteLoad.Author.ID, (byte)0, num, (byte)15);
             // The "{0}" in the link pattern is filled with each page number by the pager.
-            var strPG = SiteFun.BuildMPG(atl.Number, 15, num, "Control.ashx?act=ManAttach&idx={0}");
+            var strPG = FunMPG.Make(atl.Number, 15, num, "Control.ashx?act=ManAttach&idx={0}");
             sb.Append("<table cellpadding=\"6\" cellspacing=\"1\" width=\"96%\" style=\"background:#CEC8B9; text-align: center;\"><tbody style=\"background:#F1F0EB;\">");
             foreach (AttachItem ati in atl) {
                 var strFile = ati.Filename + "." + ati.Suffix;

@@ -35,6 +35,7 @@ namespace Melleto.Web.Set {
                 return;
             }
             foreach (RemarkItem crt in rml) {
+                SiteTen SiteTen = new SiteTen(sm.Themes);
                 SiteTen.SetLabel("CommentList.ID", crt.ID.ToString());
                 SiteTen.SetLabel("CommentList.Author", string.IsNullOrEmpty(crt.UserSite) ? SiteFun.HtmlEncode(crt.UserName) : string.Format("<a href=\"{0}\" target=\"_blank\" rel=\"nofollow\">{1}</a>", SiteFun.HtmlEncode(crt.UserSite), SiteFun.HtmlEncode(crt.UserName)));
                 // Marks a comment written by the article's own author so the skin can show it
@@ -51,7 +52,7 @@ namespace Melleto.Web.Set {
             rsp.Write("<!-- COMMENTPGSPLITHR -->");
             // Pager links call mtComm.Show with the article ID and the page number that fills
             // "{0}".
-            rsp.Write(SiteFun.BuildMPG(rml.Number, sm.CommentPG, idx, "javascript:mtComm.Show(" + ri.ID + ",{0});"));
+            rsp.Write(FunMPG.Make(rml.Number, sm.CommentPG, idx, "javascript:mtComm.Show(" + ri.ID + ",{0});"));
         }
     }
 }

@@ -1,6 +1,7 @@
 namespace Melleto.Core.HtmParse;
 
 using System.IO;
+using HtmlAgilityPack;
 using System.Text.RegularExpressions;
 
 public class HtmlPacked

@@ -10,6 +10,9 @@ namespace Melleto.Core.TenParser
         }
         public readonly string Value;
     }
+    public class TxtSkinNode : SkinNode {
+        public TxtSkinNode(string text) : base(text) { }
+    }
     public class ExtSkinNode : SkinNode {
         public ExtSkinNode(string name) : base(name) { }
     }

@@ -1,0 +1,109 @@
+#!/usr/bin/env bash
+# Melleto's commands:
+#   run.sh deps                  install what building, serving and testing need (Debian packages)
+#   run.sh build                 build the three parts and the tests
+#   run.sh test                  build, then run the tests (they start their own site)
+#   run.sh start [port] [site]   serve the site root (default 002_MelletoWeb) on 127.0.0.1:port (8080)
+#   run.sh stop [port]           stop what start started on that port
+set -euo pipefail
+ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
+PACKAGES="mono-devel mono-fastcgi-server4 nginx-light libgdiplus sqlite3 fonts-dejavu-core python3-aiosmtpd"
+
+deps() {
+	local missing=""
+	for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
+	if [ -n "$missing" ]; then
+		apt-get update -qq
+		DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
+	fi
+}
+
+build() {
+	dotnet build "$ROOT/Melleto.sln" -v q -nologo
+}
+
+runtests() {
+	build
+	local out="$ROOT/.run/xunit.txt"
+	mkdir -p "$ROOT/.run"
+	set +e
+	mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
+		"$ROOT/tests/Melleto.Tests/bin/Debug/net48/Melleto.Tests.dll" -parallel none | tee "$out"
+	local rc=${PIPESTATUS[0]}
+	set -e
+	# The runner's summary line: "=== TEST EXECUTION SUMMARY ===" then "... Total: N, Errors: N, Failed: N, Skipped: N ..."
+	python3 - "$out" <<'PY'
+import re, sys
+text = open(sys.argv[1], encoding="utf-8", errors="replace").read()
+m = re.findall(r"Total: (\d+), Errors: (\d+), Failed: (\d+), Skipped: (\d+)", text)
+total, errors, failed, skipped = map(int, m[-1]) if m else (0, 1, 0, 0)
+print(f"{total - failed - skipped} passed, {failed + errors} failed, {skipped} skipped")
+PY
+	return $rc
+}
+
+start() {
+	local port="${1:-8080}" site="${2:-$ROOT/002_MelletoWeb}"
+	site="$(cd "$site" && pwd)"
+	local run="$ROOT/.run/$port" fport=$((port + 1000))
+	[ -f "$site/bin/Melleto.Web.dll" ] || build
+	mkdir -p "$run/tmp" "$site/App_Data" "$site/Client/Fonts"
+	# The database is made from the schema and first-start rows when it is missing.
+	[ -f "$site/App_Data/Melleto.db" ] || sqlite3 "$site/App_Data/Melleto.db" < "$ROOT/001_MelletoData/Melleto.sql"
+	# The captcha draws with this font.
+	[ -f "$site/Client/Fonts/Monaco.ttf" ] || cp /usr/share/fonts/truetype/dejavu/DejaVuSansMono.ttf "$site/Client/Fonts/Monaco.ttf"
+	sed -i "s#key=\"SiteNeturl\" value=\"[^\"]*\"#key=\"SiteNeturl\" value=\"http://127.0.0.1:$port/\"#" "$site/Web.config"
+	cat > "$run/nginx.conf" <<CONF
+pid $run/nginx.pid;
+error_log $run/nginx.log;
+events {}
+http {
+	include /etc/nginx/mime.types;
+	access_log off;
+	client_max_body_size 20m;
+	client_body_temp_path $run/tmp/body;
+	fastcgi_temp_path $run/tmp/fastcgi;
+	proxy_temp_path $run/tmp/proxy;
+	uwsgi_temp_path $run/tmp/uwsgi;
+	scgi_temp_path $run/tmp/scgi;
+	server {
+		listen 127.0.0.1:$port;
+		root $site;
+		location /Editor/ { alias $ROOT/stubs/Editor/; }
+		location = /Automat.ashx { default_type text/html; alias $ROOT/stubs/Automat.ashx; }
+		location / {
+			include /etc/nginx/fastcgi_params;
+			fastcgi_param PATH_INFO "";
+			fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+			fastcgi_pass 127.0.0.1:$fport;
+		}
+	}
+}
+CONF
+	MONO_IOMAP=all nohup fastcgi-mono-server4 "/applications=/:$site" "/socket=tcp:127.0.0.1:$fport" \
+		> "$run/mono.log" 2>&1 &
+	echo $! > "$run/mono.pid"
+	nginx -c "$run/nginx.conf"
+	# The first request compiles and starts the application.
+	for _ in $(seq 1 120); do
+		case "$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$port/Default.aspx")" in 000|502) ;; *) break ;; esac
+		sleep 1
+	done
+	echo "Melleto: http://127.0.0.1:$port/  (admin: http://127.0.0.1:$port/Control.ashx)"
+}
+
+stop() {
+	local run="$ROOT/.run/${1:-8080}"
+	[ -f "$run/nginx.pid" ] && kill "$(cat "$run/nginx.pid")" 2>/dev/null || true
+	[ -f "$run/mono.pid" ] && kill "$(cat "$run/mono.pid")" 2>/dev/null || true
+	rm -f "$run/nginx.pid" "$run/mono.pid"
+}
+
+case "${1:-}" in
+	deps) deps ;;
+	build) build ;;
+	test) runtests ;;
+	start) shift; start "$@" ;;
+	stop) shift; stop "$@" ;;
+	*) sed -n '2,7p' "$0"; exit 2 ;;
+esac
