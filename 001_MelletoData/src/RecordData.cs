@@ -765,7 +765,7 @@ namespace Melleto.Data
 								}
 							}
 							
-							SQLiteParameter[] myAddPara = new SQLiteParameter[4];
+							SQLiteParameter[] myAddPara = new SQLiteParameter[5];
 							myAddPara[0] = new SQLiteParameter("@sFiltSQL", DbType.String);
 							myAddPara[0].Value = oSearch.FiltSQL;
 							myAddPara[1] = new SQLiteParameter("@sResult", DbType.String);
@@ -774,6 +774,9 @@ namespace Melleto.Data
 							myAddPara[2].Value = oSearch.Numbers;
 							myAddPara[3] = new SQLiteParameter("@sPublish", DbType.String);
 							myAddPara[3].Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+							// The INSERT below spells the day limit @sDteline; names are matched case-sensitively.
+							myAddPara[4] = new SQLiteParameter("@sDteline", DbType.Int32);
+							myAddPara[4].Value = oSearch.Dteline;
 
 							myCmd.Parameters.AddRange(myAddPara);
 							myCmd.CommandText = "INSERT INTO BT_Search(Searchs,FiltSQL,Folders,Results,Numbers,Fulltxt,Dteline,Dtewith,Publish) "

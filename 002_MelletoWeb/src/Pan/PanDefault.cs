@@ -25,7 +25,14 @@ namespace Melleto.Web.Pan {
 
 			//初始化一个记录对象
 			RecordList oRecordList = new RecordData().SelectArticle( intCurPage , oSiteSet.ArticlePG );
+			OutWrite( oRecordList , intCurPage , "Default/Idx_{0}.aspx" , "Default.htm" );
+		}
 
+		/// <summary>
+		/// Fills the article list of one page, its pager with the link pattern strPattern, and
+		/// parses strFile. PanFolders and PanRecomm list their articles the same way.
+		/// </summary>
+		protected void OutWrite(RecordList oRecordList , Int32 intCurPage , String strPattern , String strFile) {
 			//如果没有文章就显示相应的分块
 			oSiteTen.SetElect( "NoArticleList" , oRecordList.Count == 0 );
 
@@ -140,10 +147,10 @@ namespace Melleto.Web.Pan {
 			}
 
 			//多页分割
-			oSiteTen.SetLabel( "MultiPan" , FunMPG.Make( oRecordList.Number , oSiteSet.ArticlePG , intCurPage , "Default/Idx_{0}.aspx" ) );
+			oSiteTen.SetLabel( "MultiPan" , FunMPG.Make( oRecordList.Number , oSiteSet.ArticlePG , intCurPage , strPattern ) );
 
 			//完成解析和输出
-			oSiteTen.RunParse( "Default.htm" );
+			oSiteTen.RunParse( strFile );
 		}
 	}
 }

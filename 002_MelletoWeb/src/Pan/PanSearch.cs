@@ -20,12 +20,12 @@ namespace Melleto.Web.Pan
     {
         internal void OutWrite()
         {
-            this.oSiteTen.SetLabel("SiteSeoDesc", SiteFun.HtmlEncode(this.SiteLoad.Scheme.Explain));
-            this.oSiteTen.SetLabel("SiteSeoWord", SiteFun.HtmlEncode(this.SiteLoad.Scheme.Keyword));
+            this.oSiteTen.SetLabel("SiteSeoDesc", SiteFun.HtmlEncode(SiteLoad.Scheme.Explain));
+            this.oSiteTen.SetLabel("SiteSeoWord", SiteFun.HtmlEncode(SiteLoad.Scheme.Keyword));
             this.oSiteTen.SetLabel("SiteTitle", string.Format("{0} - {1}", SiteDat.GetLan("ExpertSearch"), SiteFun.HtmlEncode(this.oSiteSet.Caption)));
             this.oSiteTen.SetElect("NoSearchAct", true);
             StringBuilder sbdHtml = new StringBuilder();
-            foreach (FolderItem data in this.SiteLoad.Folder)
+            foreach (FolderItem data in SiteLoad.Folder)
             {
                 sbdHtml.AppendFormat("<option value=\"{0}\">&nbsp;&nbsp;&#0124;-- {1}</option>", data.ID, SiteFun.HtmlEncode(data.Caption));			   			
             }
@@ -116,7 +116,7 @@ namespace Melleto.Web.Pan
                         this.oSiteTen.SetElect(string.Format("ArticleList.HaveLabs_{0}", intIdxTmp), !(data.Ticket.Count == 0));
                         this.oSiteTen.SetLabel(string.Format("ArticleList.Content_{0}", intIdxTmp), strTextArticle);
 
-                        this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_{0}", intIdxTmp), data.Publish.ToString(this.SiteLoad.Scheme.FormatsDT));
+                        this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_{0}", intIdxTmp), data.Publish.ToString(SiteLoad.Scheme.FormatsDT));
                         this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Year_{0}", intIdxTmp), data.Publish.Year.ToString());
                         this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Month_{0}", intIdxTmp), data.Publish.Month.ToString().PadLeft(2, '0'));
                         this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Day_{0}", intIdxTmp), data.Publish.Day.ToString().PadLeft(2, '0'));

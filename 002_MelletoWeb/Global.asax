@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="Melleto.Web._Globals" %>
