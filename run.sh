@@ -26,20 +26,26 @@ runtests() {
 	build
 	local out="$ROOT/.run/xunit.txt"
 	mkdir -p "$ROOT/.run"
-	set +e
 	mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
-		"$ROOT/tests/Melleto.Tests/bin/Debug/net48/Melleto.Tests.dll" -parallel none | tee "$out"
-	local rc=${PIPESTATUS[0]}
-	set -e
-	# The runner's summary line: "=== TEST EXECUTION SUMMARY ===" then "... Total: N, Errors: N, Failed: N, Skipped: N ..."
+		"$ROOT/tests/Melleto.Tests/bin/Debug/net48/Melleto.Tests.dll" -parallel none > "$out" 2>&1 &
+	local pid=$! linger=0
+	tail -n +1 -f --pid=$pid "$out" &
+	# The result is read from the runner's summary; a runner that lingers after it is stopped.
+	while kill -0 $pid 2>/dev/null; do
+		sleep 2
+		grep -q "TEST EXECUTION SUMMARY" "$out" && linger=$((linger + 2))
+		[ $linger -lt 30 ] || kill -9 $pid 2>/dev/null || true
+	done
+	wait
+	# The runner's summary: "Total: N, Errors: N, Failed: N, Skipped: N"; none counts as a failure.
 	python3 - "$out" <<'PY'
 import re, sys
 text = open(sys.argv[1], encoding="utf-8", errors="replace").read()
 m = re.findall(r"Total: (\d+), Errors: (\d+), Failed: (\d+), Skipped: (\d+)", text)
 total, errors, failed, skipped = map(int, m[-1]) if m else (0, 1, 0, 0)
 print(f"{total - failed - skipped} passed, {failed + errors} failed, {skipped} skipped")
+sys.exit(1 if failed + errors or not total else 0)
 PY
-	return $rc
 }
 
 start() {

@@ -28,6 +28,7 @@ namespace Melleto.Tests
                 alpha = Insert("Alpha sibling", "", "alpha", false, "");
                 hello = Insert("Hello world", "hello-world", "alpha,beta", true, "");
                 locked = Insert("Locked post", "", "", false, "open-sesame");
+                site.ResetCaches();
             }
         }
 

@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Melleto.Tests
@@ -50,14 +54,58 @@ namespace Melleto.Tests
             using (var p = Process.Start(psi)) p.WaitForExit();
         }
 
-        /// <summary>A client with its own cookies, as one browser.</summary>
-        public HttpClient Client()
+        /// <summary>
+        /// A browser's cookies. Mono writes "domain=;" when SiteDomain is empty, which browsers
+        /// ignore but CookieContainer refuses, so the cookies are kept here by name.
+        /// </summary>
+        public class Jar : DelegatingHandler
         {
-            var handler = new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false };
-            var client = new HttpClient(handler) { BaseAddress = new Uri(Url) };
+            public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
+            public Jar() : base(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = false }) { }
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token)
+            {
+                if (Cookies.Count > 0) request.Headers.Add("Cookie", string.Join("; ", Cookies.Select(c => c.Key + "=" + c.Value)));
+                var response = await base.SendAsync(request, token);
+                if (response.Headers.TryGetValues("Set-Cookie", out var lines))
+                    foreach (var m in lines.Select(line => Regex.Match(line, @"^([^=]+)=([^;]*)(?:.*expires=([^;]+))?")))
+                        if (m.Groups[3].Success && DateTime.Parse(m.Groups[3].Value) < DateTime.Now) Cookies.Remove(m.Groups[1].Value);
+                        else Cookies[m.Groups[1].Value] = m.Groups[2].Value;
+                return response;
+            }
+        }
+
+        /// <summary>A client with its own cookies, as one browser.</summary>
+        public HttpClient Client(Jar jar = null)
+        {
+            var client = new HttpClient(jar ?? new Jar()) { BaseAddress = new Uri(Url) };
             client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (X11; Linux x86_64) Firefox/120.0");
             return client;
         }
+
+        static int codes;
+
+        /// <summary>
+        /// Showing the captcha (Service.ashx?act=Valicode) adds SHAEncode(code) as a key of the
+        /// Melleto_Code cookie; the browser then types the code, in any case, on the login form.
+        /// </summary>
+        public string Autent(HttpClient client, Jar jar, string name, string pass, bool typeCode = true)
+        {
+            var code = "K" + Interlocked.Increment(ref codes) + "Q";
+            jar.Cookies["Melleto_Code"] = Core.SiteFun.SHAEncode(code) + "=true";
+            return Post(client, "Control.ashx?act=Autent", "suName", name, "suPass", pass, "suCode", typeCode ? code.ToLower() : "", "suSave", "True");
+        }
+
+        public HttpClient Login(string name = "admin", string pass = "admin")
+        {
+            var jar = new Jar();
+            var client = Client(jar);
+            Assert.Equal("1", Autent(client, jar, name, pass));
+            return client;
+        }
+
+        /// <summary>Drops the site's caches (the admin's "refresh caches"), after a test wrote to its database directly.</summary>
+        public void ResetCaches() => Assert.Equal("1", Login().GetStringAsync("Control.ashx?act=Othset&exe=1&idx=1").Result);
 
         public string Get(string path) => Client().GetStringAsync(path).Result;
 

@@ -22,6 +22,7 @@ namespace Melleto.Web.Adm
             {
                 SiteLoad.Scheme = null;
                 SiteLoad.Folder = null;
+                SiteLoad.Ticket = null;
                 SiteLoad.Calendar = null;
                 SiteLoad.RecentComment = null;
                 SiteLoad.RecentArticle = null;

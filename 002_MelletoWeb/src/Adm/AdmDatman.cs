@@ -84,8 +84,8 @@ namespace Melleto.Web.Adm {
                         SiteLoad.RecentComment = null;
                         SiteLoad.RecommArticle = null;
                         Response.Write("1" + SiteDat.GetLan("SQLRunSucc"));
-                    } catch {
-                        Response.Write("0" + SiteDat.GetLan("SQLRunFail") + new Exception().ToString());
+                    } catch (Exception ex) {
+                        Response.Write("0" + SiteDat.GetLan("SQLRunFail") + ex.Message);
                     }
                 }
                 #endregion

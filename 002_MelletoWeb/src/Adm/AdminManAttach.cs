@@ -21,7 +21,7 @@ namespace Melleto.Web.Adm {
             var atm = new AttachData();
             // The page size 15 must match the 15 given to BuildMPG below, or the pager and the
             // list disagree on the page count.
-            var atl = atm.SelectAttach(SiteLoad.Author.ID, (byte)0, num, (byte)15);
+            var atl = atm.SelectAttach(Author.ID, (byte)0, num, (byte)15);
             // The "{0}" in the link pattern is filled with each page number by the pager.
             var strPG = FunMPG.Make(atl.Number, 15, num, "Control.ashx?act=ManAttach&idx={0}");
             sb.Append("<table cellpadding=\"6\" cellspacing=\"1\" width=\"96%\" style=\"background:#CEC8B9; text-align: center;\"><tbody style=\"background:#F1F0EB;\">");
@@ -38,7 +38,7 @@ namespace Melleto.Web.Adm {
             sb.Append("</tbody></table>" + strPG);
             var ctx = System.Web.HttpContext.Current;
             var rep = ctx.Response;
-            var urlAct = "Control.ashx?act=ManAttach&exe=Add", urlLan = SiteDat.GetLan("AddNew");
+            string urlAct = "Control.ashx?act=ManAttach&exe=Add", urlLan = SiteDat.GetLan("AddNew");
             var userExe = req.QueryString["exe"];
             // With no "exe" value the form keeps its default add action and label.
             if (userExe != null) {
