@@ -394,7 +394,7 @@ namespace Melleto.Data
             // no comments are read.
             oComList.Parent.ID = 0;
 
-            SQLiteParameter parArtID = new SQLiteParameter("@ArtID", DbType.Byte, 1);
+            SQLiteParameter parArtID = new SQLiteParameter("@ArtID", DbType.Int32, 4);
             parArtID.Value = intArtID;
 
             RemarkItem oComment;

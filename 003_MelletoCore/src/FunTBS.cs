@@ -72,13 +72,14 @@ namespace Melleto.Core
 
         /// <summary>
         /// Empty input leaves bReturn true and sReturn empty. Non-empty input must contain an
-        /// &lt;error&gt;/&lt;message&gt; pair, and the message part cannot hold "&lt;" or "&gt;".
+        /// &lt;error&gt;, the &lt;message&gt; after it is optional, and the message part cannot hold
+        /// "&lt;" or "&gt;".
         /// </summary>
         public void NoticeInfo(string strVal, out bool bReturn, out string sReturn) {
             bReturn = true;
             sReturn = string.Empty;
             if (!String.IsNullOrEmpty(strVal)) {
-                MatchCollection oMC = Regex.Matches(strVal, "<error>(\\d+)<\\/error><message>([^<>]*)<\\/message>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                MatchCollection oMC = Regex.Matches(strVal, "<error>(\\d+)<\\/error>\\s*(?:<message>([^<>]*)<\\/message>)?", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 bReturn = SiteFun.ParseBol(oMC[0].Groups[1].Value);
                 sReturn = SiteFun.ParseStr(oMC[0].Groups[2].Value);
             }

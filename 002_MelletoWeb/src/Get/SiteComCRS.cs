@@ -50,7 +50,7 @@ namespace Melleto.Web.Get
                 foreach (RemarkItem i in tscComms)
                 {
                     parentLocale = !String.IsNullOrEmpty(i.Parent.Locale) ? SiteFun.HtmlEncode(i.Parent.Locale) : i.Parent.ID.ToString();
-                    cfg_Response.Write(String.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title>{2}</title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAuchor_{6}</guid><description><![CDATA[{5}]]></description></item>",
+                    cfg_Response.Write(String.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title>{2}</title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAnchor_{6}</guid><description><![CDATA[{5}]]></description></item>",
                     SiteDat.Neturl,
                     parentLocale,
                     titlevar + symbolvar + SiteFun.FilterXml(i.Parent.Problem),
@@ -80,7 +80,7 @@ namespace Melleto.Web.Get
 
                     parentLocale = (!String.IsNullOrEmpty(tscComms.Parent.Locale)) ? SiteFun.FilterXml(tscComms.Parent.Locale) : tscComms.Parent.ID.ToString();
                     strSit[0] = SiteFun.FilterXml(ssite.Caption) + " - " + SiteFun.FilterXml(tscComms.Parent.Problem);
-                    strSit[1] += "Article/" + parentLocale + ".aspx";
+                    strSit[1] = SiteDat.Neturl + "Article/" + parentLocale + ".aspx";
                     cfg_Response.Write(String.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>",
                         strSit[0], strSit[1], SiteFun.FilterXml(tscComms.Parent.Author.UserMail),
                         ssite.Publish.ToUniversalTime().ToString("r"), SiteFun.FilterXml(ssite.Explain),
@@ -88,7 +88,7 @@ namespace Melleto.Web.Get
 
                     foreach (RemarkItem i in tscComms)
                     {
-                        cfg_Response.Write(String.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title>{2}</title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAuchor_{6}</guid><description><![CDATA[{5}]]></description></item>",
+                        cfg_Response.Write(String.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title>{2}</title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAnchor_{6}</guid><description><![CDATA[{5}]]></description></item>",
                             SiteDat.Neturl,
                             parentLocale,
                             titlevar + symbolvar + SiteFun.HtmlEncode(tscComms.Parent.Problem),

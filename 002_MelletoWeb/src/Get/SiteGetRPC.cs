@@ -325,7 +325,7 @@ namespace Melleto.Web.Get
         private string GetFolder()
         {
             var objFolder = SiteLoad.Folder;
-            var sbdXML = new StringBuilder("<params><param><value><array><data><value>");
+            var sbdXML = new StringBuilder("<params><param><value><array><data>");
             foreach (FolderItem objItem in objFolder)
             {
                 string strFolder;
@@ -344,20 +344,20 @@ namespace Melleto.Web.Get
                 // URL; {2} is the folder ID sent as categoryid; {3} is the URL segment chosen
                 // above.
                 sbdXML.AppendFormat(
-                    "<struct><member><name>description</name><value><string><![CDATA[{0}]]></string></value></member><member><name>httpUrl</name><value><string><![CDATA[{1}Folder/{3}/Index.aspx]]></string></value></member><member><name>rssUrl</name><value><string><![CDATA[{1}Folder/{3}/Feeds.ashx]]></string></value></member><member><name>title</name><value><string><![CDATA[{0}]]></string></value></member><member><name>categoryid</name><value><string><![CDATA[{2}]]></string></value></member></struct>",
+                    "<value><struct><member><name>description</name><value><string><![CDATA[{0}]]></string></value></member><member><name>httpUrl</name><value><string><![CDATA[{1}Folder/{3}/Index.aspx]]></string></value></member><member><name>rssUrl</name><value><string><![CDATA[{1}Folder/{3}/Feeds.ashx]]></string></value></member><member><name>title</name><value><string><![CDATA[{0}]]></string></value></member><member><name>categoryid</name><value><string><![CDATA[{2}]]></string></value></member></struct></value>",
                     objItem.Caption,
                     SiteDat.Neturl,
                     objItem.ID,
                     strFolder);
             }
 
-            sbdXML.Append("</value></data></array></value></param></params>");
+            sbdXML.Append("</data></array></value></param></params>");
             return sbdXML.ToString();
         }
 
         private string GetRecentArticle(int intGetNums, int intUserID)
         {
-            var sbdXML = new StringBuilder("<params><param><value><array><data><value>");
+            var sbdXML = new StringBuilder("<params><param><value><array><data>");
             var objArticle = new RecordData().XMLRPCArticle(intGetNums, intUserID);
             foreach (RecordItem objItem in objArticle)
             {
@@ -374,7 +374,7 @@ namespace Melleto.Web.Get
                 }
 
                 sbdXML.AppendFormat(
-                    "<struct><member><name>title</name><value><string><![CDATA[{0}]]></string></value></member><member><name>description</name><value><string><![CDATA[{1}]]></string></value></member><member><name>dateCreated</name><value><dateTime.iso8601>{2}</dateTime.iso8601></value></member><member><name>categories</name><value><array><data><value><string>{3}</string></value></data></array></value></member><member><name>postid</name><value><string>{4}</string></value></member><member><name>userid</name><value><string>{5}</string></value></member><member><name>link</name><value><string>{6}Article/{7}.aspx</string></value></member></struct>",
+                    "<value><struct><member><name>title</name><value><string><![CDATA[{0}]]></string></value></member><member><name>description</name><value><string><![CDATA[{1}]]></string></value></member><member><name>dateCreated</name><value><dateTime.iso8601>{2}</dateTime.iso8601></value></member><member><name>categories</name><value><array><data><value><string>{3}</string></value></data></array></value></member><member><name>postid</name><value><string>{4}</string></value></member><member><name>userid</name><value><string>{5}</string></value></member><member><name>link</name><value><string>{6}Article/{7}.aspx</string></value></member></struct></value>",
                     objItem.Problem,
                     objItem.Details,
                     DateISO8601(objItem.Publish),
@@ -385,7 +385,7 @@ namespace Melleto.Web.Get
                     strRecord);
             }
 
-            sbdXML.Append("</value></data></array></value></param></params>");
+            sbdXML.Append("</data></array></value></param></params>");
             return sbdXML.ToString();
         }
 
@@ -399,7 +399,7 @@ namespace Melleto.Web.Get
                 SiteLoad.Folder = null;
             }
 
-            return string.Format("<params><param><value><boolean>{0}</boolean></value></param></params>", blnCat);
+            return string.Format("<params><param><value><boolean>{0}</boolean></value></param></params>", blnCat ? 1 : 0);
         }
 
         private string PostAttach(AttachItem objAttach, Stream stmAttach)
@@ -490,8 +490,7 @@ namespace Melleto.Web.Get
                 objArticle.Ticket = objRecord.Ticket;
                 objArticle.Pinned = objRecord.Pinned;
                 objArticle.Market = objRecord.Market;
-                // Closed takes the stored record's Secret value.
-                objArticle.Closed = objRecord.Secret;
+                objArticle.Closed = objRecord.Closed;
                 objArticle.Locale = objRecord.Locale;
                 // The stored publish date is kept, so a dateCreated sent with the edit has no
                 // effect.
@@ -529,6 +528,7 @@ namespace Melleto.Web.Get
             // The post is looked up with the author's ID, so the post's ID, author and folder are
             // what is filled into the reply.
             var objArticle = new RecordData().SelectArticle(intArtID, intUserID);
+            if (objArticle.ID == 0) return ShowError(1, SiteDat.GetLan("TbErrorPara"));
             // {4} is used twice, as postid and in the link, so this link always uses the numeric
             // ID even when the post has a Locale.
             sbdXML.AppendFormat(
@@ -557,7 +557,7 @@ namespace Melleto.Web.Get
                 SiteLoad.RecommArticle = null;
             }
 
-            return string.Format("<params><param><value><boolean>{0}</boolean></value></param></params>", blnDel);
+            return string.Format("<params><param><value><boolean>{0}</boolean></value></param></params>", blnDel ? 1 : 0);
         }
 
         private string DateISO8601(DateTime dteVal)

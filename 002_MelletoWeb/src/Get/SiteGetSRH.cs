@@ -80,7 +80,7 @@ namespace Melleto.Web.Get
                     objParam.ExecSQL = string.Empty;
                 }
                 //查询的频道转SQL语句格式===>
-                if ( string.IsNullOrEmpty( objParam.Folders ) || objParam.Folders.IndexOf( '0' ) > 0 )
+                if ( string.IsNullOrEmpty( objParam.Folders ) || Array.IndexOf( objParam.Folders.Split( ',' ), "0" ) >= 0 )
                 {
                     objParam.Folders = "0";
                 }
