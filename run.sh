@@ -43,7 +43,9 @@ import re, sys
 text = open(sys.argv[1], encoding="utf-8", errors="replace").read()
 m = re.findall(r"Total: (\d+), Errors: (\d+), Failed: (\d+), Skipped: (\d+)", text)
 total, errors, failed, skipped = map(int, m[-1]) if m else (0, 1, 0, 0)
-print(f"{total - failed - skipped} passed, {failed + errors} failed, {skipped} skipped")
+line = f"{total - failed - skipped} passed, {failed + errors} failed, {skipped} skipped"
+print(line)
+open(sys.argv[1].replace("xunit.txt", "summary.txt"), "w").write(line + "\n")
 sys.exit(1 if failed + errors or not total else 0)
 PY
 }
