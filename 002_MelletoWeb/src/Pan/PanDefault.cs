@@ -16,10 +16,6 @@ namespace Melleto.Web.Pan {
 			//如果参数不大于0则让它是1
 			intCurPage = intCurPage <= 0 ? 1 : intCurPage;
 
-			//获取用于SEO的描述和关键字
-			oSiteTen.SetLabel( "SiteSeoDesc" , SiteFun.HtmlEncode( SiteLoad.Scheme.Explain  ) );
-			oSiteTen.SetLabel( "SiteSeoWord" , SiteFun.HtmlEncode( SiteLoad.Scheme.Keyword ) );
-
 			//标题标签（这个主要用在首页）
 			oSiteTen.SetLabel( "SiteTitle" , $"{SiteFun.HtmlEncode( oSiteSet.Caption )}" );
 
@@ -33,6 +29,10 @@ namespace Melleto.Web.Pan {
 		/// parses strFile. PanFolders and PanRecomm list their articles the same way.
 		/// </summary>
 		protected void OutWrite(RecordList oRecordList , Int32 intCurPage , String strPattern , String strFile) {
+			//获取用于SEO的描述和关键字
+			oSiteTen.SetLabel( "SiteSeoDesc" , SiteFun.HtmlEncode( SiteLoad.Scheme.Explain  ) );
+			oSiteTen.SetLabel( "SiteSeoWord" , SiteFun.HtmlEncode( SiteLoad.Scheme.Keyword ) );
+
 			//如果没有文章就显示相应的分块
 			oSiteTen.SetElect( "NoArticleList" , oRecordList.Count == 0 );
 

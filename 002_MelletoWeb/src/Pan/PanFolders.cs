@@ -12,9 +12,6 @@ namespace Melleto.Web.Pan {
 		internal void OutWrite(String strFolder , Int32 intCurPage) {
 			intCurPage = intCurPage <= 0 ? 1 : intCurPage;
 
-			oSiteTen.SetLabel( "SiteSeoDesc" , SiteFun.HtmlEncode( SiteLoad.Scheme.Explain ) );
-			oSiteTen.SetLabel( "SiteSeoWord" , SiteFun.HtmlEncode( SiteLoad.Scheme.Keyword ) );
-
 			// The folder is looked up as the folder feed does: by Locale, or by ID.
 			FolderItem oFolder = new FolderItem();
 			foreach ( FolderItem FolderCell in SiteLoad.Folder ) {

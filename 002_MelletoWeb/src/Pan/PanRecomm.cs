@@ -11,8 +11,6 @@ namespace Melleto.Web.Pan {
 		internal new void OutWrite(Int32 intCurPage) {
 			intCurPage = intCurPage <= 0 ? 1 : intCurPage;
 
-			oSiteTen.SetLabel( "SiteSeoDesc" , SiteFun.HtmlEncode( SiteLoad.Scheme.Explain ) );
-			oSiteTen.SetLabel( "SiteSeoWord" , SiteFun.HtmlEncode( SiteLoad.Scheme.Keyword ) );
 			oSiteTen.SetLabel( "SiteTitle" , $"{SiteDat.GetLan( "IsRecomm" )} - {SiteFun.HtmlEncode( oSiteSet.Caption )}" );
 
 			RecordList oRecordList = new RecordData().RecommArticle( intCurPage , oSiteSet.ArticlePG );
