@@ -16,6 +16,36 @@ deps() {
 		apt-get update -qq
 		DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
 	fi
+	pango
+}
+
+# The captcha's libgdiplus draws through Pango; from 1.47 on, Pango never sees the font that
+# libgdiplus adds to a private collection and draws boxes. Bullseye's 1.46 is fetched into
+# .run/pango through an apt state of its own (the system's apt and Pango stay as they are).
+PANGO="$ROOT/.run/pango"
+pango() {
+	ls "$PANGO"/libpango-1.0.so.0* >/dev/null 2>&1 && return
+	local apt="$ROOT/.run/apt" sources=/etc/apt/sources.list.d/debian.sources
+	local multiarch mirror keyring
+	multiarch="$(dpkg-architecture -qDEB_HOST_MULTIARCH 2>/dev/null || dpkg --print-architecture | sed 's/amd64/x86_64/;s/arm64/aarch64/;s/$/-linux-gnu/')"
+	mirror="$(awk '/^URIs:/ {print $2; exit}' "$sources")"
+	keyring="$(awk '/^Signed-By:/ {print $2; exit}' "$sources")"
+	rm -rf "$apt" && mkdir -p "$apt/apt.conf.d" "$apt/preferences.d" "$apt/parts" "$apt/lists/partial" "$apt/cache/archives/partial" "$apt/debs" "$PANGO"
+	echo "deb [signed-by=$keyring] $mirror bullseye main" > "$apt/sources.list"
+	cat > "$apt/apt.conf" <<CONF
+Dir::Etc "$apt";
+Dir::Etc::SourceList "$apt/sources.list";
+Dir::Etc::SourceParts "$apt/parts";
+Dir::State::Lists "$apt/lists";
+Dir::Cache "$apt/cache";
+APT::Sandbox::User "root";
+CONF
+	APT_CONFIG="$apt/apt.conf" apt-get update -qq
+	(cd "$apt/debs" && APT_CONFIG="$apt/apt.conf" apt-get download -qq \
+		libpango-1.0-0=1.46.2-3 libpangoft2-1.0-0=1.46.2-3 libpangocairo-1.0-0=1.46.2-3)
+	for deb in "$apt/debs"/*.deb; do dpkg-deb -x "$deb" "$apt/root"; done
+	cp -a "$apt/root/usr/lib/$multiarch"/libpango*.so.0* "$PANGO/"
+	rm -rf "$apt"
 }
 
 build() {
@@ -88,7 +118,7 @@ http {
 	}
 }
 CONF
-	MONO_IOMAP=all nohup fastcgi-mono-server4 "/applications=/:$site" "/socket=tcp:127.0.0.1:$fport" \
+	LD_LIBRARY_PATH="$PANGO${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" MONO_IOMAP=all nohup fastcgi-mono-server4 "/applications=/:$site" "/socket=tcp:127.0.0.1:$fport" \
 		> "$run/mono.log" 2>&1 &
 	echo $! > "$run/mono.pid"
 	nginx -c "$run/nginx.conf"

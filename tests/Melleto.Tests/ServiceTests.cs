@@ -294,6 +294,9 @@ namespace Melleto.Tests
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4));
             Assert.Equal(new byte[] { 50, 19 }, new[] { png[19], png[23] }); // IHDR width and height
             Assert.Matches("^Melleto_Code=[0-9a-f]{64}=true;", reply.Headers.GetValues("Set-Cookie").Single());
+            // The system's Pango draws the letters as boxes: the site must have the start's own Pango mapped.
+            var pid = File.ReadAllText(Path.Combine(site.Root, ".run", site.Port.ToString(), "mono.pid")).Trim();
+            Assert.Contains(Path.Combine(site.Root, ".run", "pango", "libpango-1.0.so.0"), File.ReadAllText($"/proc/{pid}/maps"));
         }
 
         static string Upload(HttpClient client, string name, string text)
