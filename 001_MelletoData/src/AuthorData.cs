@@ -287,9 +287,8 @@ namespace Melleto.Data
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
                     cmd.Parameters.Add(p0);
-                    // Clearing the token means a later SelectAuthor(id, token, newToken) can only
-                    // match a stored empty Validate. An unknown ID updates no rows and does not
-                    // throw.
+                    // SelectAuthor(id, token, newToken) never matches the cleared, empty token. An
+                    // unknown ID updates no rows and does not throw.
                     cmd.CommandText = "UPDATE BT_Member SET Validate='',Conserve=0 WHERE ID=@ID";
                     cmd.ExecuteNonQuery();
                 }
@@ -319,8 +318,9 @@ namespace Melleto.Data
                     {
                         cmd.Parameters.AddRange(p);
                         // A session is accepted only when the stored Validate equals the token the
-                        // caller presents. The token, not the ID alone, identifies the session.
-                        cmd.CommandText = "SELECT ID,Grade,UserName,UserMail,NumPost,NumComm,Conserve FROM BT_Member WHERE ID=@ID AND Validate=@OldValidate";
+                        // caller presents and is not the empty one of a member logged out or never
+                        // logged in. The token, not the ID alone, identifies the session.
+                        cmd.CommandText = "SELECT ID,Grade,UserName,UserMail,NumPost,NumComm,Conserve FROM BT_Member WHERE ID=@ID AND Validate=@OldValidate AND Validate<>''";
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
                             if (reader.Read())
@@ -377,10 +377,8 @@ namespace Melleto.Data
                     cmd.Parameters.AddRange(p1);
                     cmd.CommandText = "INSERT INTO BT_Member(UserName,PassWord,UserMail,Publish,Address,Grade) VALUES (@UserName,@PassWord,@UserMail,@Publish,@Address,@Grade)";
                     cmd.ExecuteNonQuery();
-                    // The highest ID is taken as the new member's ID. This is only correct if no
-                    // other insert into BT_Member happens between these two statements on another
-                    // connection.
-                    cmd.CommandText = "SELECT ID FROM BT_Member ORDER BY ID DESC LIMIT 1";
+                    // The row this connection has just inserted.
+                    cmd.CommandText = "SELECT last_insert_rowid()";
                     intAutID = Convert.ToInt32(cmd.ExecuteScalar());
                 }
             }

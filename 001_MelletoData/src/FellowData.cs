@@ -103,9 +103,8 @@ namespace Melleto.Data
                     myComm.CommandText = "INSERT INTO BT_Fellow(Caption,Explain,Address,Sorting,Publish) VALUES (@Caption,@Explain,@Address,@Sorting,@Publish)";
                     myComm.ExecuteNonQuery();
 
-                    // Takes the highest ID as the new row's ID; this holds only while no other
-                    // insert lands between the two statements, since they share no transaction.
-                    myComm.CommandText = "SELECT ID FROM BT_Fellow ORDER BY ID DESC LIMIT 1";
+                    // The row this connection has just inserted.
+                    myComm.CommandText = "SELECT last_insert_rowid()";
                     // ExecuteScalar returns null on an empty table and Convert.ToInt32 turns that
                     // into 0.
                     nFeID = Convert.ToInt32(myComm.ExecuteScalar());
@@ -262,12 +261,12 @@ namespace Melleto.Data
                                 params3.Value = nID;
                                 myComm.Parameters.Add(params3);
 
-                                // Decrement and increment are a swap only when the neighbour sits
-                                // exactly one below; with 2 and 5, the rows end at 4 and 3.
-                                myComm.CommandText = "UPDATE BT_Fellow SET Sorting = Sorting - 1 WHERE ID =@nID";
+                                // The two rows swap their Sorting values, also across a gap: 5 and 2
+                                // become 2 and 5.
+                                myComm.CommandText = "UPDATE BT_Fellow SET Sorting = (SELECT Sorting FROM BT_Fellow WHERE ID =@sID) WHERE ID =@nID";
                                 myComm.ExecuteNonQuery();
 
-                                myComm.CommandText = "UPDATE BT_Fellow SET Sorting = Sorting + 1 WHERE ID =@sID";
+                                myComm.CommandText = "UPDATE BT_Fellow SET Sorting = @Sort WHERE ID =@sID";
                                 myComm.ExecuteNonQuery();
                             }
                         }

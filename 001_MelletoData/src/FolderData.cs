@@ -76,9 +76,8 @@ namespace Melleto.Data
                     oSql.CommandText = "INSERT INTO BT_Folder(Locale,Caption,Sorting) VALUES(@Locale,@Caption,@Sorting)";
                     oSql.ExecuteNonQuery();
 
-                    // This reads the largest ID, not the row just written; another insert between
-                    // the two statements would return that row's ID instead.
-                    oSql.CommandText = "SELECT ID FROM BT_Folder ORDER BY ID DESC LIMIT 1";
+                    // The row this connection has just inserted.
+                    oSql.CommandText = "SELECT last_insert_rowid()";
                     intMax = Convert.ToInt32(oSql.ExecuteScalar());
                 }
             }
@@ -215,13 +214,12 @@ namespace Melleto.Data
                             sqlNew.Value = intTemp;
                             oSql.Parameters.Add(sqlNew);
 
-                            // Stepping both rows by one is a true swap only when the neighbour is
-                            // at intSort-1. For example, 5 and 4 become 4 and 5, but 5 and 3
-                            // become 4 and 4.
-                            oSql.CommandText = "UPDATE BT_Folder SET Sorting = Sorting - 1 WHERE ID =@cID";
+                            // The two rows swap their Sorting values, also across a gap: 5 and 3
+                            // become 3 and 5.
+                            oSql.CommandText = "UPDATE BT_Folder SET Sorting = (SELECT Sorting FROM BT_Folder WHERE ID =@nID) WHERE ID =@cID";
                             oSql.ExecuteNonQuery();
                         
-                            oSql.CommandText = "UPDATE BT_Folder SET Sorting = Sorting + 1 WHERE ID =@nID";
+                            oSql.CommandText = "UPDATE BT_Folder SET Sorting = @Sort WHERE ID =@nID";
                             oSql.ExecuteNonQuery();
                         }
                     }

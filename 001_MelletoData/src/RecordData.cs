@@ -275,7 +275,7 @@ namespace Melleto.Data
 
 					// SELECT语句
 					myCmd.CommandText = "SELECT A.ID,A.Author,A.Closed,A.Locale,A.Tacback FROM BT_Article AS A,BT_Folder AS F,BT_Member AS M "
-						+ "WHERE F.ID=A.Parent AND (M.ID=@uID AND M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) AND A.ID =@aID";
+						+ "WHERE F.ID=A.Parent AND M.ID=@uID AND (M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) AND A.ID =@aID";
 					using (SQLiteDataReader myReader = myCmd.ExecuteReader()) {
 						if (myReader.Read()) {
 							oArtItem.ID = myReader.GetInt32(0);
@@ -597,7 +597,7 @@ namespace Melleto.Data
 						+ "A.Labels,A.Closed,A.Pinned,A.Recomm,A.Secret,F.ID AS Parent,"
 						+ "A.Tacback,A.AccCode "
 						+ "FROM BT_Article AS A,BT_Folder AS F,BT_Member AS M "
-						+ "WHERE F.ID=A.Parent AND (M.ID=@uID AND M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) "
+						+ "WHERE F.ID=A.Parent AND M.ID=@uID AND (M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) "
 						+ "AND A.ID =@aID";
 					using (SQLiteDataReader myReader = myCmd.ExecuteReader()) {
 						if (myReader.Read()) {
@@ -1495,8 +1495,8 @@ namespace Melleto.Data
 
 					// SELECT语句
 					myCmd.CommandText = "SELECT A.ID,A.Locale,A.Caption,A.Publish,A.Content,M.ID,M.Username,F.ID AS FID,F.Caption AS FCP "
-						+ "FROM BT_Article AS A,BT_Folder AS F,BT_Member AS M "
-						+ "WHERE F.ID = A.Parent AND (M.ID=@MemID AND M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) "
+						+ "FROM BT_Article AS A,BT_Folder AS F,BT_Member AS M,BT_Member AS U "
+						+ "WHERE F.ID = A.Parent AND M.ID = A.Author AND U.ID=@MemID AND (U.Grade=2 OR (U.Grade=1 AND A.Author=U.ID)) "
 						+ "ORDER BY A.Publish DESC LIMIT @PerPG";
 					using (SQLiteDataReader myReader = myCmd.ExecuteReader()) {
 						while (myReader.Read()) {
@@ -1757,8 +1757,8 @@ namespace Melleto.Data
 						myCmd.Parameters.AddRange(myPara);
 
 						// 查询验证%更新参数%删除语句
-						myCmd.CommandText = "SELECT A.ID,M.ID,A.Parent,A.Labels,A.NumComm FROM BT_Article AS A,BT_Member AS M "
-							+ "WHERE (M.ID=@MemID AND M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) AND A.ID=@ArtID";
+						myCmd.CommandText = "SELECT A.ID,A.Author,A.Parent,A.Labels,A.NumComm FROM BT_Article AS A,BT_Member AS M "
+							+ "WHERE M.ID=@MemID AND (M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) AND A.ID=@ArtID";
 						using (SQLiteDataReader myReader = myCmd.ExecuteReader()) {
 							if (myReader.Read()) {
 								oArtItem.ID = myReader.GetInt32(0);
@@ -1801,11 +1801,13 @@ namespace Melleto.Data
 							myCmd.Parameters.Remove(myComAuthor);
 							
 							// 更新参数
-							SQLiteParameter[] myUpPara = new SQLiteParameter[2];
+							SQLiteParameter[] myUpPara = new SQLiteParameter[3];
 							myUpPara[0] = new SQLiteParameter("@ParentID", DbType.Int32, 4);
 							myUpPara[0].Value = oArtItem.Parent.ID;
 							myUpPara[1] = new SQLiteParameter("@NumComm", DbType.Int32, 4);
 							myUpPara[1].Value = oArtItem.NumComm;
+							myUpPara[2] = new SQLiteParameter("@AutID", DbType.Int32, 4);
+							myUpPara[2].Value = oArtItem.Author.ID;
 							myCmd.Parameters.AddRange(myUpPara);
 
 							// 删除评论
@@ -1817,7 +1819,7 @@ namespace Melleto.Data
 							myCmd.ExecuteNonQuery();
 							
 							// 更新作者文章数
-							myCmd.CommandText = "UPDATE BT_Member SET NumPost=NumPost-1 WHERE ID=@MemID";
+							myCmd.CommandText = "UPDATE BT_Member SET NumPost=NumPost-1 WHERE ID=@AutID";
 							myCmd.ExecuteNonQuery();
 							
 							// 更新总数
@@ -1868,7 +1870,7 @@ namespace Melleto.Data
 
 						// SELECT语句
 						myCmd.CommandText = "SELECT A.ID,A.Parent FROM BT_Article AS A,BT_Member AS M "
-							+ "WHERE M.ID = A.Author AND (M.Grade=2 OR (M.ID=@MemID AND M.Grade=1)) AND A.Parent<>@CatID AND A.ID=@ArtID";
+							+ "WHERE M.ID=@MemID AND (M.Grade=2 OR (M.Grade=1 AND A.Author=M.ID)) AND A.Parent<>@CatID AND A.ID=@ArtID";
 						using (SQLiteDataReader myReader = myCmd.ExecuteReader()) {
 							if (myReader.Read()) {
 								oArtItem.ID = myReader.GetInt32(0);

@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Melleto.Core;
+using Melleto.Data;
 using Xunit;
 
 namespace Melleto.Tests
@@ -50,6 +51,8 @@ namespace Melleto.Tests
             Assert.Contains("<a id=\"itm_13\">", navbar);
             Assert.Equal("True", Get(client, "Autout"));
             Assert.Equal("", Get(client, "Navbar"));
+            SiteSQL.Conn = "Data Source=" + System.IO.Path.Combine(site.Site, "App_Data", "Melleto.db");
+            Assert.Equal(0, new AuthorData().SelectAuthor(1, "", "").ID);
             Assert.Equal("0", Get(client, "Artnew"));
         }
 
@@ -309,6 +312,42 @@ namespace Melleto.Tests
             Assert.Equal("", Get(publisher, "Navbar"));
             Assert.DoesNotContain("Publisher post", site.Get($"Article/{own}.aspx"));
             Assert.Equal("11", Get(admin, $"Artdel&var={theirs}"));
+        }
+
+        [Fact]
+        public void PublishersReachOnlyTheirOwnArticlesAndAManagerReachesAll()
+        {
+            var admin = site.Login();
+            int Add(string name) => int.Parse(Regex.Match(site.Post(admin, "Control.ashx?act=Auttab&exe=1", "uName", name, "uMail", name + "@example.org",
+                "uGrade", "1", "uPass", name), @"^11<tbody id=""autV_(\d+)"">").Groups[1].Value);
+            var writerId = Add("writer");
+            var strangerId = Add("stranger");
+            var writer = site.Login("writer", "writer");
+            var stranger = site.Login("stranger", "stranger");
+            var own = NewId(site.Post(writer, "Control.ashx?act=Artnew", Article("Writer post")));
+            var managers = NewId(site.Post(admin, "Control.ashx?act=Artnew", Article("Manager post for moving")));
+            var folder = Regex.Match(site.Post(admin, "Control.ashx?act=Cattab&exe=1", "cName", "Moved here", "cLink", ""), @"catV_(\d+)").Groups[1].Value;
+            string Move(string user, int id) => site.Rpc("mt.setPostCategories", SiteFixture.Str(id.ToString()), SiteFixture.Str(user), SiteFixture.Str(user),
+                "<array><data><value><struct><member><name>categoryId</name><value><string>" + folder + "</string></value></member></struct></value></data></array>");
+
+            SiteSQL.Conn = "Data Source=" + System.IO.Path.Combine(site.Site, "App_Data", "Melleto.db");
+            Assert.Equal(0, new RecordData().ValidateArticle(own, strangerId).ID);
+            Assert.Equal(own, new RecordData().ValidateArticle(own, writerId).ID);
+            Assert.Contains("<div id=\"nErr\">", Get(stranger, $"Artmod&idx={own}"));
+            Assert.DoesNotContain("Writer post", site.Rpc("metaWeblog.getRecentPosts", SiteFixture.Str("1"), SiteFixture.Str("stranger"), SiteFixture.Str("stranger"), "<int>50</int>"));
+            Assert.Contains("<boolean>0</boolean>", Move("stranger", managers));
+            Assert.Contains("<boolean>1</boolean>", Move("admin", own));
+            Assert.Equal("10", Get(stranger, $"Artdel&var={own}"));
+            Assert.Contains("Writer post", site.Get($"Article/{own}.aspx"));
+
+            int Posts(int id) => new AuthorData().SelectAuthor().Cast<AuthorItem>().First(a => a.ID == id).NumPost;
+            var adminPosts = Posts(1);
+            Assert.Equal(1, Posts(writerId));
+            Assert.Equal("11", Get(admin, $"Artdel&var={own}"));
+            Assert.Equal(0, Posts(writerId));
+            Assert.Equal(adminPosts, Posts(1));
+            Assert.Equal("11", Get(admin, $"Artdel&var={managers}"));
+            Assert.Equal("11", Get(admin, $"Cattab&exe=4&idx={folder}"));
         }
     }
 }
