@@ -210,7 +210,9 @@ namespace Melleto.Web {
         public static string GetVisit() {
             string strVisitor = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
 
-            if (!string.IsNullOrEmpty(strVisitor)) {
+            // The forwarded address is taken only from a proxy on this machine; any other client
+            // is known by its own address.
+            if (!string.IsNullOrEmpty(strVisitor) && HttpContext.Current.Request.IsLocal) {
                 strVisitor = strVisitor.Split(new char[] { ',' })[0].Trim();
             }
             else {
@@ -249,10 +251,10 @@ namespace Melleto.Web {
 
             if (oCookie == null) {
                 oCookie = new HttpCookie(SiteDat.Cookie + "_Edit");
-                oCookie.Domain = SiteDat.Domain;
-                oCookie.Path = SiteDat.Relurl;
-                oCookie.Expires = DateTime.Now.AddYears(1);
             }
+            oCookie.Domain = SiteDat.Domain;
+            oCookie.Path = SiteDat.Relurl;
+            oCookie.Expires = DateTime.Now.AddYears(1);
 
             oCookie.Values.Add(iPost.ToString(), sPost);
             HttpContext.Current.Response.Cookies.Set(oCookie);

@@ -113,7 +113,7 @@ namespace Melleto.Web {
         
         private string SearchPanel()
         {
-            return string.Format("<form id=\"QuickSearch\" name=\"QuickSearch\" method=\"post\" action=\"{0}Service.ashx?act=Search\"><input name=\"esDtewith\" type=\"hidden\" value=\"1\" /><input name=\"esKeyword\" id=\"QuickSearchTxt\" type=\"text\" size=\"22\" /><input name=\"QuickSearchBtn\" id=\"QuickSearchBtn\" type=\"submit\" title=\"{1}\" alt=\"{0}\" value=\"\" /></form>",
+            return string.Format("<form id=\"QuickSearch\" name=\"QuickSearch\" method=\"post\" action=\"{0}Service.ashx?act=Search\"><input name=\"esDtewith\" type=\"hidden\" value=\"1\" /><input name=\"esKeyword\" id=\"QuickSearchTxt\" type=\"text\" size=\"22\" /><input name=\"QuickSearchBtn\" id=\"QuickSearchBtn\" type=\"submit\" title=\"{1}\" alt=\"{1}\" value=\"\" /></form>",
                     SiteDat.Relurl, SiteDat.GetLan("Search"));
         }
 

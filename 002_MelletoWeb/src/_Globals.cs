@@ -31,8 +31,9 @@ namespace Melleto.Web
         protected void Application_Error(object sender, EventArgs e)
         {
             Exception varExc = Server.GetLastError();
-            new FunERR().Save( varExc );
+            // Save ends the response, so the error is cleared before it.
             Server.ClearError();
+            new FunERR().Save( varExc );
         }
     }
 }

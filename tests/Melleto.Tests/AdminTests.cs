@@ -210,8 +210,9 @@ namespace Melleto.Tests
             var looks = Get(admin, "Lanset");
             Assert.Matches("<a id=\"tDefault\"[^>]* class=\"cur\">", looks);
             Assert.Matches("<a id=\"azh_CN\"[^>]* class=\"cur\">", looks);
-            Assert.Equal("11设置保存成功", site.Post(admin, "Control.ashx?act=Mstman", "smHost", "127.0.0.1", "smPort", "2525", "smUser", "u", "smPass", "p", "smMail", "blog@example.org"));
+            Assert.Equal("11设置保存成功", site.Post(admin, "Control.ashx?act=Mstman", "smHost", "127.0.0.1", "smPort", "2525", "smUser", "the \"blog\"", "smPass", "p", "smMail", "blog@example.org"));
             var mail = Get(admin, "Mstman");
+            Assert.Contains("value=\"the &quot;blog&quot;\"", mail);
             Assert.Contains("value=\"2525\"", mail);
             Assert.Contains("value=\"blog@example.org\"", mail);
             Assert.Equal("10邮件服务器设置不完整或有误", site.Post(admin, "Control.ashx?act=Mstman", "smHost", "127.0.0.1", "smPort", "2525", "smUser", "u", "smPass", "", "smMail", "blog@example.org"));

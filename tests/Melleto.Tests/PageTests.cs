@@ -77,7 +77,7 @@ namespace Melleto.Tests
             }
             var code = site.Get($"Article/{locked}.aspx");
             Assert.Contains($"PwdForm_{locked}", code);
-            Assert.DoesNotContain("<p>Locked post body", code);
+            Assert.DoesNotContain("Locked post body", code);
         }
 
         [Fact]

@@ -66,7 +66,7 @@ namespace Melleto.Tests
 
         static string Text(HttpResponseMessage reply) => reply.Content.ReadAsStringAsync().Result;
 
-        HttpResponseMessage Comment(int article, string mail, string content) => site.Client().PostAsync("Service.ashx?act=CommPost", Form("ncParent",
+        HttpResponseMessage Comment(int article, string mail, string content, HttpClient client = null) => (client ?? site.Client()).PostAsync("Service.ashx?act=CommPost", Form("ncParent",
             article.ToString(), "ncUsername", "Guest", "ncUsermail", mail, "ncUsersite", "http://guest.example.org/", "ncContent", content)).Result;
 
         [Fact]
@@ -75,7 +75,8 @@ namespace Melleto.Tests
             Assert.Equal("Error:" + Lan("IsEmptyContent"), Text(Comment(zebra, "guest@example.org", "")));
             Assert.Equal("Error:" + Lan("NoValidUsermail"), Text(Comment(zebra, "not-a-mail", "Hi")));
             Assert.Equal("Error:" + Lan("DisComment"), Text(Comment(closed, "guest@example.org", "Hi")));
-            var reply = Comment(zebra, "guest@example.org", "A guest word");
+            var guest = site.Client();
+            var reply = Comment(zebra, "guest@example.org", "A guest word", guest);
             var html = Text(reply);
             Assert.Contains("A guest word", html);
             Assert.Contains("http://guest.example.org/", html);
@@ -84,6 +85,8 @@ namespace Melleto.Tests
             Assert.Contains(cookies, c => c.StartsWith("Melleto_Edit="));
             var id = Regex.Match(html, @"CommentAnchor_(\d+)").Groups[1].Value;
             Assert.Contains("A guest word", site.Get("Service.ashx?act=CommView&cid=" + id));
+            // The edit cookie the guest already holds is sent again as lasting as the first time.
+            Assert.Contains(Comment(zebra, "guest@example.org", "A second word", guest).Headers.GetValues("Set-Cookie"), c => c.StartsWith("Melleto_Edit=") && c.Contains("expires="));
         }
 
         [Fact]
@@ -108,13 +111,19 @@ namespace Melleto.Tests
         }
 
         [Fact]
-        public void SearchKeepsToTheChosenFolder()
+        public void SearchKeepsToTheChosenFolderAndToEveryTerm()
         {
-            var reply = site.Client().PostAsync("Service.ashx?act=Search", Form("esKeyword", "Zebra", "esFolders", tenth.ID.ToString())).Result;
-            var page = site.Get(reply.Headers.Location.ToString().TrimStart('/'));
-            page = page.Substring(0, page.IndexOf("<div id=\"Sidebar\">"));
-            Assert.Contains("Zebra abroad", page);
-            Assert.DoesNotContain("Zebra at home", page);
+            string Search(params string[] form)
+            {
+                var page = site.Get(site.Client().PostAsync("Service.ashx?act=Search", Form(form)).Result.Headers.Location.ToString().TrimStart('/'));
+                return page.Substring(0, page.IndexOf("<div id=\"Sidebar\">"));
+            }
+            var inFolder = Search("esKeyword", "Zebra", "esFolders", tenth.ID.ToString());
+            Assert.Contains("Zebra abroad", inFolder);
+            Assert.DoesNotContain("Zebra at home", inFolder);
+            var bothTerms = Search("esKeyword", "Zebra AND abroad", "esFulltxt", "True");
+            Assert.Contains("Zebra abroad", bothTerms);
+            Assert.DoesNotContain("Zebra at home", bothTerms);
         }
 
         XDocument Feed(string path) => XDocument.Parse(site.Get(path));

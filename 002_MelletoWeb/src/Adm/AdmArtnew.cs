@@ -78,7 +78,7 @@ namespace Melleto.Web.Adm {
 
                         if (!oneArticle.Secret && !string.IsNullOrEmpty(oneArticle.Tacback)) {
                             string[] aUrl = oneArticle.Tacback.Replace("\r\n", "\n").Split(new char[] { '\n' });
-                            string strUrl = string.Format("url={0}Article/{1}.aspx&blog_name={2}&title={3}&excerpt={4}", SiteDat.Neturl, oneArticle.ID, SiteLoad.Scheme.Caption, oneArticle.Problem, SiteFun.BreakStr(oneArticle.Grabble, 210));
+                            string strUrl = string.Format("url={0}Article/{1}.aspx&blog_name={2}&title={3}&excerpt={4}", SiteDat.Neturl, oneArticle.ID, SiteFun.UrlEncode(SiteLoad.Scheme.Caption), SiteFun.UrlEncode(oneArticle.Problem), SiteFun.UrlEncode(SiteFun.BreakStr(oneArticle.Grabble, 210)));
 
                             string strValid = string.Empty;
                             string strItem = string.Empty;

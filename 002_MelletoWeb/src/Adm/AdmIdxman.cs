@@ -29,7 +29,7 @@ namespace Melleto.Web.Adm
 			Response.Write(SiteDat.GetLan("SiteInfo"));
 			Response.Write("</h4><ul>");
 			Response.Write("<li><span>系统" + SiteDat.GetLan("Version") + SiteDat.GetLan("MarksColon") + "</span>" + oCurVersion + "</li>");
-			Response.Write("<li><span>最新版本：</span><b id=\"CurVersion\">" + oLastVersion + "</b>");
+			Response.Write("<li><span>最新版本：</span><b id=\"CurVersion\">" + SiteFun.HtmlEncode(oLastVersion) + "</b>");
 			// Only authors with grade 2 or more see upgrade links.
 			if (this.Author.Grade >= 2)
 			{
@@ -39,7 +39,7 @@ namespace Melleto.Web.Adm
 				{
 					Response.Write("&nbsp;&nbsp;<a href=\"" + SiteDat.Relurl + "Control.ashx?act=Automat&exe=Hand\">手动升级</a>");
 				}
-				else if (SiteFun.ParseInt(oLastVersion.Replace(".", "")) > SiteFun.ParseInt(oCurVersion.Replace(".", "")))
+				else if (Version.TryParse(oLastVersion, out Version oLast) && oLast > new Version(oCurVersion))
 				{
 					Response.Write("&nbsp;&nbsp;<a href=\"" + SiteDat.Relurl + "Control.ashx?act=Automat\">自动更新</a>");
 				}
@@ -64,10 +64,9 @@ namespace Melleto.Web.Adm
 			// about 24.9 days.
 			TimeSpan SystemRunTime = TimeSpan.FromMilliseconds((double)(Environment.TickCount & Int32.MaxValue));
 			Response.Write(string.Format("<li><span>{0}{1}</span>{2} {3} {4} {5} {6} {7}</li>", SiteDat.GetLan("StartRunTime"), SiteDat.GetLan("MarksColon"), SystemRunTime.Days, SiteDat.GetLan("Days"), SystemRunTime.Hours, SiteDat.GetLan("Hours"), SystemRunTime.Minutes, SiteDat.GetLan("Minutes")));
-			// Convert.ToInt32 throws once the working set exceeds 2 GB. The value is in KB.
-			int myWorkingSet = Convert.ToInt32(Process.GetCurrentProcess().WorkingSet64)/1024;
-			// The remainder is KB, not a decimal fraction, e.g. 1536 KB shows as "1.512 M".
-			Response.Write(string.Format("<li><span>{0}{1}</span>{2}</li>", "程序内存占用", SiteDat.GetLan("MarksColon"), ((myWorkingSet/1024).ToString() + "." + (myWorkingSet%1024).ToString() + " M")));
+			// The value is in KB.
+			long myWorkingSet = Process.GetCurrentProcess().WorkingSet64/1024;
+			Response.Write(string.Format("<li><span>{0}{1}</span>{2}</li>", "程序内存占用", SiteDat.GetLan("MarksColon"), ((myWorkingSet/1024.0).ToString("0.00") + " M")));
 			Response.Write(string.Format("<li><span>{0}{1}</span>{2}</li>", SiteDat.GetLan("SitePhysicalPath"), SiteDat.GetLan("MarksColon"), HttpContext.Current.Request.PhysicalApplicationPath));
 			Response.Write("</ul>");
 			Response.Write("</div>");
@@ -120,10 +119,11 @@ namespace Melleto.Web.Adm
 			try
 			{
 				WebRequest request = WebRequest.Create("http://www.melleto.example/_MelletoAutomat/VersionList.txt");
-				StreamReader sReader = new StreamReader(request.GetResponse().GetResponseStream());
-				strResp = sReader.ReadToEnd();
-				sReader.Close();
-				sReader.Dispose();
+				using (WebResponse response = request.GetResponse())
+				using (StreamReader sReader = new StreamReader(response.GetResponseStream()))
+				{
+					strResp = sReader.ReadToEnd();
+				}
 				if (!String.IsNullOrEmpty(strResp))
 				{
 					// Only the text before the first tab is used as the newest version.

@@ -12,6 +12,7 @@ namespace Melleto.Web.Adm {
         /// whose target depends on the "exe" query value.
         /// </summary>
         public void OutWrite() {
+            CheckAuthor();
             var req = System.Web.HttpContext.Current.Request;
             var num = SiteFun.ParseInt(req.QueryString["idx"]);
             // Any page index of zero or below becomes 1, so the first page is shown.
@@ -51,7 +52,7 @@ namespace Melleto.Web.Adm {
                         if (!string.IsNullOrEmpty(strId)) {
                             // The form switches to the save action only when a non-empty id was
                             // given.
-                            urlAct = "Control.ashx?act=ManAttach&exe=Sav&id=";
+                            urlAct = "Control.ashx?act=ManAttach&exe=Sav&id=" + strId;
                         }
                         break;
                     case "Del":

@@ -24,7 +24,7 @@ namespace Melleto.Web.Get {
             var idx = 0;
             if (string.IsNullOrEmpty(strArt)) {
                 rml = new RemarkData().FeedrssComment(sm.FeedrssPG);
-                rsp.Write(string.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>", ttl[0], ttl[1], SiteFun.HtmlEncode(sm.Contact), sm.Publish.ToString("r"), SiteFun.HtmlEncode(sm.Explain), SiteFun.HtmlEncode(sm.Caption), SiteDat.Neturl, SiteFun.HtmlEncode(sm.Locale)));
+                rsp.Write(string.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>", ttl[0], ttl[1], SiteFun.HtmlEncode(sm.Contact), sm.Publish.ToUniversalTime().ToString("r"), SiteFun.HtmlEncode(sm.Explain), SiteFun.HtmlEncode(sm.Caption), SiteDat.Neturl, SiteFun.HtmlEncode(sm.Locale)));
                 foreach (RemarkItem rmi in rml) {
                     // An article with a locale string is linked by that, otherwise by its numeric
                     // ID, e.g. "Article/42.aspx".
@@ -33,7 +33,7 @@ namespace Melleto.Web.Get {
                         : rmi.Parent.ID.ToString();
                     // Each item links to the comment's anchor on its article page, and its title
                     // joins the comments label, a colon mark and the article title.
-                    rsp.Write(string.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title><![CDATA[{2}]]></title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAuchor_{6}</guid><description><![CDATA[{5}]]></description></item>", SiteDat.Neturl, arl, cmt + sep + SiteFun.HtmlEncode(rmi.Parent.Problem), SiteFun.HtmlEncode(rmi.UserName), rmi.Publish.ToString("r"), SiteFun.HtmlEncodeFull(rmi.Content), rmi.ID));
+                    rsp.Write(string.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title><![CDATA[{2}]]></title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAuchor_{6}</guid><description><![CDATA[{5}]]></description></item>", SiteDat.Neturl, arl, cmt + sep + SiteFun.HtmlEncode(rmi.Parent.Problem), SiteFun.HtmlEncode(rmi.UserName), rmi.Publish.ToUniversalTime().ToString("r"), SiteFun.HtmlEncodeFull(rmi.Content), rmi.ID));
                 }
             } else {
                 rmd = new RemarkData();
@@ -46,7 +46,7 @@ namespace Melleto.Web.Get {
                 if (rml.Parent.ID == 0) {
                     ttl[0] = SiteFun.HtmlEncode(sm.Caption) + " - " + SiteDat.GetLan("NoArticle");
                     ttl[1] = SiteDat.Neturl;
-                    rsp.Write(string.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>", ttl[0], ttl[1], SiteFun.HtmlEncode(sm.Contact), sm.Publish.ToString("r"), SiteFun.HtmlEncode(sm.Explain), SiteFun.HtmlEncode(sm.Caption), SiteDat.Neturl, SiteFun.HtmlEncode(sm.Locale)));
+                    rsp.Write(string.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>", ttl[0], ttl[1], SiteFun.HtmlEncode(sm.Contact), sm.Publish.ToUniversalTime().ToString("r"), SiteFun.HtmlEncode(sm.Explain), SiteFun.HtmlEncode(sm.Caption), SiteDat.Neturl, SiteFun.HtmlEncode(sm.Locale)));
                 } else {
                     arl = !string.IsNullOrEmpty(rml.Parent.Locale)
                         ? SiteFun.HtmlEncode(rml.Parent.Locale)
@@ -55,9 +55,9 @@ namespace Melleto.Web.Get {
                     ttl[1] = SiteDat.Neturl + "Article/" + arl + ".aspx";
                     // In the one-article feed the webMaster field holds the article author's mail
                     // address instead of the site contact.
-                    rsp.Write(string.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>", ttl[0], ttl[1], SiteFun.HtmlEncode(rml.Parent.Author.UserMail), sm.Publish.ToString("r"), SiteFun.HtmlEncode(sm.Explain), SiteFun.HtmlEncode(sm.Caption), SiteDat.Neturl, SiteFun.HtmlEncode(sm.Locale)));
+                    rsp.Write(string.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>", ttl[0], ttl[1], SiteFun.HtmlEncode(rml.Parent.Author.UserMail), sm.Publish.ToUniversalTime().ToString("r"), SiteFun.HtmlEncode(sm.Explain), SiteFun.HtmlEncode(sm.Caption), SiteDat.Neturl, SiteFun.HtmlEncode(sm.Locale)));
                     foreach (RemarkItem rmi in rml) {
-                        rsp.Write(string.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title><![CDATA[{2}]]></title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAuchor_{6}</guid><description><![CDATA[{5}]]></description></item>", SiteDat.Neturl, arl, cmt + sep + SiteFun.HtmlEncode(rml.Parent.Problem), SiteFun.HtmlEncode(rmi.UserName), rmi.Publish.ToString("r"), SiteFun.HtmlEncodeFull(rmi.Content), rmi.ID));
+                        rsp.Write(string.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title><![CDATA[{2}]]></title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAuchor_{6}</guid><description><![CDATA[{5}]]></description></item>", SiteDat.Neturl, arl, cmt + sep + SiteFun.HtmlEncode(rml.Parent.Problem), SiteFun.HtmlEncode(rmi.UserName), rmi.Publish.ToUniversalTime().ToString("r"), SiteFun.HtmlEncodeFull(rmi.Content), rmi.ID));
                     }
                 }
             }

@@ -62,7 +62,7 @@ namespace Melleto.Web.Get
                         strBasic = s.Trim();
                         if ( objParam.Fulltxt == true )
                         {
-                            strbuBuffer.AppendFormat( "{0}Caption LIKE '%{1}%' OR (Acccode ='' AND Grabble LIKE '%{1}%')", oprator, strBasic );
+                            strbuBuffer.AppendFormat( "{0}(Caption LIKE '%{1}%' OR (Acccode ='' AND Grabble LIKE '%{1}%'))", oprator, strBasic );
                         }
                         else
                         {

@@ -162,7 +162,7 @@ namespace Melleto.Web.Pan
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Year_{0}", i), tscItem.Publish.Year.ToString());
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Month_{0}", i), tscItem.Publish.Month.ToString().PadLeft(2, '0'));
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Day_{0}", i), tscItem.Publish.Day.ToString().PadLeft(2, '0'));
-                oSiteTen.SetLabel(String.Format("ArticleList.Publish_Time_{0}", i), tscItem.Publish.ToString("hh:mm:ss"));
+                oSiteTen.SetLabel(String.Format("ArticleList.Publish_Time_{0}", i), tscItem.Publish.ToString("HH:mm:ss"));
                 oSiteTen.SetLabel(String.Format("ArticleList.NumComm_{0}", i), tscItem.NumComm.ToString());
                 oSiteTen.SetLabel(String.Format("ArticleList.NumView_{0}", i), tscItem.NumView.ToString());
                 oSiteTen.SetLabel(String.Format("ArticleList.Author_{0}", i), tscItem.Author.UserName);

@@ -117,8 +117,7 @@ namespace Melleto.Web.Pan
                 oSiteTen.SetLabel("ArticleView.Publish_Year", oItem.Publish.Year.ToString());
                 oSiteTen.SetLabel("ArticleView.Publish_Month", oItem.Publish.Month.ToString().PadLeft(2, '0'));
                 oSiteTen.SetLabel("ArticleView.Publish_Day", oItem.Publish.Day.ToString().PadLeft(2, '0'));
-                // "hh" is the 12-hour clock with no AM/PM marker, so 13:05 shows as 01:05:00.
-                oSiteTen.SetLabel("ArticleView.Publish_Time", oItem.Publish.ToString("hh:mm:ss"));
+                oSiteTen.SetLabel("ArticleView.Publish_Time", oItem.Publish.ToString("HH:mm:ss"));
                 oSiteTen.SetLabel("ArticleView.NumView", oItem.NumView.ToString());
                 oSiteTen.SetLabel("ArticleView.NumComm", oItem.NumComm.ToString());
                 // Related posts are looked up only when the article has tags, because the tag
@@ -153,8 +152,8 @@ namespace Melleto.Web.Pan
                 }
                 oSiteTen.SetElect("RelatedList", blnRelTag);
                 // Meta description is the tag-stripped body cut by BreakStr with 90 as the limit,
-                // taken even when the article is access-coded.
-                oSiteTen.SetLabel("SiteSeoDesc", SiteFun.BreakStr(SiteFun.FilterHtm(oItem.Details), 90));
+                // and empty when the article is access-coded.
+                oSiteTen.SetLabel("SiteSeoDesc", string.IsNullOrEmpty(oItem.AccCode) ? SiteFun.BreakStr(SiteFun.FilterHtm(oItem.Details), 90) : string.Empty);
                 oSiteTen.SetLabel("SiteSeoWord", SiteFun.HtmlEncode(strwords));
                 oSiteTen.SetElect("ArticleView.HaveMods", !string.IsNullOrEmpty(strmodify));
                 oSiteTen.SetElect("ArticleView.HaveLabs", blnLabsTag);

@@ -132,8 +132,7 @@ namespace Melleto.Web.Pan {
 				oSiteTen.SetLabel( $"ArticleList.Publish_Year_{i}" , RecordCell.Publish.Year.ToString() );	//发布日期年
 				oSiteTen.SetLabel( $"ArticleList.Publish_Month_{i}" , RecordCell.Publish.Month.ToString().PadLeft( 2 , '0' ) );	//发布日期月
 				oSiteTen.SetLabel( $"ArticleList.Publish_Day_{i}" , RecordCell.Publish.Day.ToString().PadLeft( 2 , '0' ) );		//发布日期日
-				// "hh" is a 12-hour clock with no AM/PM marker, so 15:04 prints as 03:04.
-				oSiteTen.SetLabel( $"ArticleList.Publish_Time_{i}" , RecordCell.Publish.ToString( "hh:mm:ss" ) );		//发布时间
+				oSiteTen.SetLabel( $"ArticleList.Publish_Time_{i}" , RecordCell.Publish.ToString( "HH:mm:ss" ) );		//发布时间
 				oSiteTen.SetLabel( $"ArticleList.NumComm_{i}" , RecordCell.NumComm.ToString() );		//评论数字
 				oSiteTen.SetLabel( $"ArticleList.NumView_{i}" , RecordCell.NumView.ToString() );		//点击数字
 				// UserName is written without HTML encoding, unlike the caption and parent name.

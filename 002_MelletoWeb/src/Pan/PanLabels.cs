@@ -130,8 +130,7 @@ namespace Melleto.Web.Pan {
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Year_{0}", intArticlesIdx), oRecordItem.Publish.Year.ToString());
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Month_{0}", intArticlesIdx), oRecordItem.Publish.Month.ToString().PadLeft(2, '0'));
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Day_{0}", intArticlesIdx), oRecordItem.Publish.Day.ToString().PadLeft(2, '0'));
-                // "hh" is a 12-hour clock with no AM/PM marker, so 13:05 shows as 01:05:00.
-                oSiteTen.SetLabel(String.Format("ArticleList.Publish_Time_{0}", intArticlesIdx), oRecordItem.Publish.ToString("hh:mm:ss"));
+                oSiteTen.SetLabel(String.Format("ArticleList.Publish_Time_{0}", intArticlesIdx), oRecordItem.Publish.ToString("HH:mm:ss"));
                 oSiteTen.SetLabel(String.Format("ArticleList.NumComm_{0}", intArticlesIdx), oRecordItem.NumComm.ToString());
                 oSiteTen.SetLabel(String.Format("ArticleList.NumView_{0}", intArticlesIdx), oRecordItem.NumView.ToString());
                 oSiteTen.SetLabel(String.Format("ArticleList.Author_{0}", intArticlesIdx), oRecordItem.Author.UserName);

@@ -120,7 +120,7 @@ namespace Melleto.Web.Pan
                         this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Year_{0}", intIdxTmp), data.Publish.Year.ToString());
                         this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Month_{0}", intIdxTmp), data.Publish.Month.ToString().PadLeft(2, '0'));
                         this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Day_{0}", intIdxTmp), data.Publish.Day.ToString().PadLeft(2, '0'));
-                        this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Time_{0}", intIdxTmp), data.Publish.ToString("hh:mm:ss"));
+                        this.oSiteTen.SetLabel(string.Format("ArticleList.Publish_Time_{0}", intIdxTmp), data.Publish.ToString("HH:mm:ss"));
                         this.oSiteTen.SetLabel(string.Format("ArticleList.NumComm_{0}", intIdxTmp), data.NumComm.ToString());
                         this.oSiteTen.SetLabel(string.Format("ArticleList.NumView_{0}", intIdxTmp), data.NumView.ToString());
 
