@@ -33,11 +33,8 @@ namespace Melleto.Core
                 Directory.CreateDirectory(newfile);
             string fileurl = String.Format("Err_{0}.txt", DateTime.Now.ToString("yyyyMMdd"));
             string filename = Path.Combine(newfile, fileurl);
-            StreamWriter objWriter = null;
-            if (File.Exists(filename))
-                objWriter = File.AppendText(filename);
-            else
-                objWriter = new StreamWriter(filename);
+            // Shared, so an error logged by another request at the same time does not block this one.
+            StreamWriter objWriter = new StreamWriter(new FileStream(filename, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
             // Each entry starts with a blank line and the time, then records the URL, client
             // address, user agent, message and stack trace.
             objWriter.WriteLine("\r\n========== {0} ==========", DateTime.Now.ToString("HH:mm:ss"));

@@ -36,6 +36,7 @@ namespace Melleto.Core
             mBrush.Dispose();
             mGraph.Dispose();
             mFont.Dispose();
+            pfc.Dispose();
             MemoryStream mStream = new MemoryStream();
             mImage.Save(mStream, ImageFormat.Png);
             mImage.Dispose();

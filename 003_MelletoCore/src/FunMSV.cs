@@ -55,6 +55,7 @@ public class FunMSV
             // attachment is released even when sending fails.
             mms.Attachments.Dispose();
             mms.Dispose();
+            sm.Dispose();
         }
 
         return result;

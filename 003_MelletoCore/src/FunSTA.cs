@@ -34,9 +34,9 @@ namespace Melleto.Core
                 return "Windows";
             }
 
-            // Any agent containing "Safari" counts as Mac here, even when it also names Linux,
-            // since this test comes before the Linux one.
-            if (strVal.Contains("Mac") || strVal.Contains("Safari"))
+            // An agent with "Safari" counts as Mac unless it names Linux (Linux and Android
+            // browsers carry the Safari token too).
+            if (strVal.Contains("Mac") || (strVal.Contains("Safari") && !strVal.Contains("Linux")))
             {
                 return "Mac";
             }

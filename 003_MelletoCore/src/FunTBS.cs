@@ -32,10 +32,10 @@ namespace Melleto.Core
             string result = NoticeText(1, SiteDat.GetLan("TbPostError"));
             WebRequest objRequest = WebRequest.Create(new Uri(strUrl));
             HttpWebRequest mRequest = objRequest as HttpWebRequest;
-            if (mRequest != null) {
-                mRequest.UserAgent = "Melleto";
-                mRequest.Timeout = 6000;
-            }
+            if (mRequest == null)
+                return result;
+            mRequest.UserAgent = "Melleto";
+            mRequest.Timeout = 6000;
             // ContentLength is the UTF-8 byte count, not the character count. For example, "é"
             // counts as 2.
             byte[] bytParam = Encoding.GetEncoding("UTF-8").GetBytes(strDat);
@@ -43,15 +43,19 @@ namespace Melleto.Core
             mRequest.ContentLength = bytParam.Length;
             mRequest.ContentType = "application/x-www-form-urlencoded";
             mRequest.KeepAlive = false;
-            using (Stream objStream = mRequest.GetRequestStream()) {
-                objStream.Write(bytParam, 0, bytParam.Length);
-            }
-            using (HttpWebResponse mResponse = (HttpWebResponse)mRequest.GetResponse()) {
-                if (mResponse.StatusCode == HttpStatusCode.OK) {
-                    using (StreamReader objReader = new StreamReader(mResponse.GetResponseStream())) {
-                        result = objReader.ReadToEnd();
+            // A refused connection, a time-out or an error status throws WebException.
+            try {
+                using (Stream objStream = mRequest.GetRequestStream()) {
+                    objStream.Write(bytParam, 0, bytParam.Length);
+                }
+                using (HttpWebResponse mResponse = (HttpWebResponse)mRequest.GetResponse()) {
+                    if (mResponse.StatusCode == HttpStatusCode.OK) {
+                        using (StreamReader objReader = new StreamReader(mResponse.GetResponseStream())) {
+                            result = objReader.ReadToEnd();
+                        }
                     }
                 }
+            } catch (WebException) {
             }
             return result;
         }
@@ -71,17 +75,18 @@ namespace Melleto.Core
         }
 
         /// <summary>
-        /// Empty input leaves bReturn true and sReturn empty. Non-empty input must contain an
-        /// &lt;error&gt;, the &lt;message&gt; after it is optional, and the message part cannot hold
-        /// "&lt;" or "&gt;".
+        /// Empty input, or input without an &lt;error&gt;, leaves bReturn true and sReturn empty.
+        /// The &lt;message&gt; after the error is optional, and it cannot hold "&lt;" or "&gt;".
         /// </summary>
         public void NoticeInfo(string strVal, out bool bReturn, out string sReturn) {
             bReturn = true;
             sReturn = string.Empty;
             if (!String.IsNullOrEmpty(strVal)) {
                 MatchCollection oMC = Regex.Matches(strVal, "<error>(\\d+)<\\/error>\\s*(?:<message>([^<>]*)<\\/message>)?", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-                bReturn = SiteFun.ParseBol(oMC[0].Groups[1].Value);
-                sReturn = SiteFun.ParseStr(oMC[0].Groups[2].Value);
+                if (oMC.Count > 0) {
+                    bReturn = SiteFun.ParseBol(oMC[0].Groups[1].Value);
+                    sReturn = SiteFun.ParseStr(oMC[0].Groups[2].Value);
+                }
             }
         }
     }

@@ -65,9 +65,10 @@ namespace Melleto.Core
         private static readonly Dictionary<string, string> _LanCache = new Dictionary<string, string>(); 
 
         /// <summary>
-        /// Setting a language empties the cache, so the next GetLan reloads from the new file.
+        /// Setting a language empties the cache, so the next GetLan reloads from the new file. The
+        /// caches are shared by all requests, so each is used under its own lock.
         /// </summary>
-        public static string LanName { set { _LanName = value; _LanCache.Clear(); } }
+        public static string LanName { set { lock (_LanCache) { _LanName = value; _LanCache.Clear(); } } }
 
         private static void MntLan() {
             string dir = Path.Combine(Router, "Locale");
@@ -75,22 +76,22 @@ namespace Melleto.Core
             // Falls back to zh_CN.xml when the chosen locale file is missing.
             if (!File.Exists(fileName))
                 fileName = Path.Combine(dir, "zh_CN.xml");
-            XmlTextReader oReader = new XmlTextReader(fileName);
-            string field = string.Empty, value = string.Empty;
-            while (oReader.Read()) {
-                // Every Add element with non-empty Field and Value is loaded, and a later
-                // duplicate overwrites an earlier one.
-                if (oReader.Name == "Add") {
-                    field = oReader.GetAttribute("Field");
-                    value = oReader.GetAttribute("Value");
-                    if (!String.IsNullOrEmpty(field) && !String.IsNullOrEmpty(value)) {
-                        _LanCache[field] = value;
+            using (XmlTextReader oReader = new XmlTextReader(fileName)) {
+                string field = string.Empty, value = string.Empty;
+                while (oReader.Read()) {
+                    // Every Add element with non-empty Field and Value is loaded, and a later
+                    // duplicate overwrites an earlier one.
+                    if (oReader.Name == "Add") {
+                        field = oReader.GetAttribute("Field");
+                        value = oReader.GetAttribute("Value");
+                        if (!String.IsNullOrEmpty(field) && !String.IsNullOrEmpty(value)) {
+                            _LanCache[field] = value;
+                        }
                     }
+                    field = string.Empty;
+                    value = string.Empty;
                 }
-                field = string.Empty;
-                value = string.Empty;
             }
-            oReader.Close();
         }
 
         /// <summary>
@@ -98,11 +99,13 @@ namespace Melleto.Core
         /// with no valid entries leaves the cache empty, so it is re-read on every call.
         /// </summary>
         public static string GetLan(string sVal) {
-            if (_LanCache.Count == 0)
-                MntLan();
             string strReturn = string.Empty;
-            if (!string.IsNullOrEmpty(sVal) && !_LanCache.TryGetValue(sVal, out strReturn)) {
-                strReturn = sVal;
+            lock (_LanCache) {
+                if (_LanCache.Count == 0)
+                    MntLan();
+                if (!string.IsNullOrEmpty(sVal) && !_LanCache.TryGetValue(sVal, out strReturn)) {
+                    strReturn = sVal;
+                }
             }
             return strReturn;
         }
@@ -113,31 +116,31 @@ namespace Melleto.Core
 
         private static void MntUrl() {
             string filename = Path.Combine(Router, "Rewrite.xml");
-            XmlTextReader oReader = new XmlTextReader(filename);
-            string look = string.Empty, send = string.Empty;
-            while (oReader.Read()) {
-                if (oReader.Name == "Rule") {
-                    look = oReader.GetAttribute("Look");
-                    send = oReader.GetAttribute("Send");
-                    if (!String.IsNullOrEmpty(look) && !String.IsNullOrEmpty(send)) {
-                        // Both sides get the Relurl prefix. For example, with Relurl "/blog/", a
-                        // Look of "post/(\d+)" becomes the pattern "/blog/post/(\d+)".
-                        look = String.Format("{0}{1}", Relurl, look);
-                        send = String.Format("{0}{1}", Relurl, send);
-                        _UrlCache[look] = send;
+            using (XmlTextReader oReader = new XmlTextReader(filename)) {
+                string look = string.Empty, send = string.Empty;
+                while (oReader.Read()) {
+                    if (oReader.Name == "Rule") {
+                        look = oReader.GetAttribute("Look");
+                        send = oReader.GetAttribute("Send");
+                        if (!String.IsNullOrEmpty(look) && !String.IsNullOrEmpty(send)) {
+                            // Both sides get the Relurl prefix. For example, with Relurl "/blog/", a
+                            // Look of "post/(\d+)" becomes the pattern "/blog/post/(\d+)".
+                            look = String.Format("{0}{1}", Relurl, look);
+                            send = String.Format("{0}{1}", Relurl, send);
+                            _UrlCache[look] = send;
+                        }
                     }
+                    look = string.Empty;
+                    send = string.Empty;
                 }
-                look = string.Empty;
-                send = string.Empty;
             }
-            oReader.Close();
         }
 
         /// <summary>
         /// Clears the rules. The next GetUrl reloads Rewrite.xml.
         /// </summary>
         public static void SetUrl() {
-            _UrlCache.Clear();
+            lock (_UrlCache) { _UrlCache.Clear(); }
         }
 
         /// <summary>
@@ -146,13 +149,15 @@ namespace Melleto.Core
         /// </summary>
         public static string GetUrl(string strVal) {
             if (!string.IsNullOrEmpty(strVal)) {
-                if (_UrlCache.Count == 0)
-                    MntUrl();
-                foreach (KeyValuePair<string, string> kvp in _UrlCache) {
-                    if (Regex.IsMatch(strVal, kvp.Key,RegexOptions.IgnoreCase)) {
-                        // Rewrites every match in the path, and groups captured by Look can be
-                        // used as $1 and so on in Send.
-                        return Regex.Replace(strVal, kvp.Key, kvp.Value,RegexOptions.IgnoreCase);
+                lock (_UrlCache) {
+                    if (_UrlCache.Count == 0)
+                        MntUrl();
+                    foreach (KeyValuePair<string, string> kvp in _UrlCache) {
+                        if (Regex.IsMatch(strVal, kvp.Key,RegexOptions.IgnoreCase)) {
+                            // Rewrites every match in the path, and groups captured by Look can be
+                            // used as $1 and so on in Send.
+                            return Regex.Replace(strVal, kvp.Key, kvp.Value,RegexOptions.IgnoreCase);
+                        }
                     }
                 }
             }
@@ -167,7 +172,7 @@ namespace Melleto.Core
         /// Storing an existing key overwrites its value.
         /// </summary>
         public static void SetDat(string sVal, object oVal) {
-            _DatCache[sVal] = oVal;
+            lock (_DatCache) { _DatCache[sVal] = oVal; }
         }
 
         /// <summary>
@@ -176,8 +181,10 @@ namespace Melleto.Core
         public static object GetDat(string sVal) {
             if (!string.IsNullOrEmpty(sVal)) {
                 object result;
-                if (!_DatCache.TryGetValue(sVal, out result))
-                    result = null;
+                lock (_DatCache) {
+                    if (!_DatCache.TryGetValue(sVal, out result))
+                        result = null;
+                }
                 return result;
             }
             return null;
@@ -187,19 +194,21 @@ namespace Melleto.Core
         #region Make And Get Ten Cache
         private static readonly Dictionary<string, SkinTree<SkinNode>> _TenCache = new Dictionary<string, SkinTree<SkinNode>>();
         public static void SetTen(string strVal, SkinTree<SkinNode> oTree) {
-            _TenCache[strVal] = oTree;
+            lock (_TenCache) { _TenCache[strVal] = oTree; }
         }
         /// <summary>
         /// Returns null for a template that is not cached. A null key throws.
         /// </summary>
         public static SkinTree<SkinNode> GetTen(string strVal) {
             SkinTree<SkinNode> result;
-            if (!_TenCache.TryGetValue(strVal, out result))
-                result = null;
+            lock (_TenCache) {
+                if (!_TenCache.TryGetValue(strVal, out result))
+                    result = null;
+            }
             return result;
         }
         public static void DelTen() {
-            _TenCache.Clear();
+            lock (_TenCache) { _TenCache.Clear(); }
         }
         #endregion
     }

@@ -96,6 +96,10 @@ namespace Melleto.Tests
             Assert.Contains("Pinging post<br />Pinging post body", comment);
             // The pings that succeeded are kept with the article.
             Assert.Contains(ping + "</textarea>", Get(admin, $"Artmod&idx={id}"));
+            // A ping answered with an error status, or with a page that is no trackback reply, fails.
+            var failed = site.Post(admin, "Control.ashx?act=Artnew", Article("Unanswered pings", "", site.Url + "NoSuchPage.aspx\n" + site.Url));
+            Assert.StartsWith("1<div id=\"nSue\">", failed);
+            Assert.Contains("></textarea>", Get(admin, $"Artmod&idx={NewId(failed)}"));
             // Labtab, the tag box's suggestions: every tag holding the typed text, the match in bold.
             Assert.Equal("<li title=\"AdmTagTwo\">Adm<b>TagT</b>wo</li>", Get(admin, "Labtab&dat=tagt"));
         }

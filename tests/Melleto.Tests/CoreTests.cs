@@ -193,7 +193,8 @@ namespace Melleto.Tests
         }
 
         [Theory]
-        [InlineData("StatGetOS", "Mozilla/5.0 (X11; Linux) Safari/537", "Mac")]
+        [InlineData("StatGetOS", "Mozilla/5.0 (X11; Linux) Safari/537", "Linux")]
+        [InlineData("StatGetOS", "Mozilla/5.0 (iPhone) Safari/537", "Mac")]
         [InlineData("StatGetOS", "Mozilla/4.0 (Windows NT 5.1; Mac)", "Windows")]
         [InlineData("StatGetOS", null, "Other")]
         [InlineData("StatGetBrowser", "Mozilla/4.0 (MSIE 6.0; MAXTHON)", "Maxthon")]

@@ -16,7 +16,7 @@ namespace Melleto.Core.TenParser {
         /// </summary>
         private readonly string IncPat = @"(<!--\s*INCLUDE\s+(?<INCLUDE>.*?)\s*-->)";
         private readonly string[] RexPat = { 
-                @"(<!--\s*(?<RUN>ELSE|ENDIF|END|ELSEIF|IF|LOOP)\s*(?<EXE>.*?)\s*-->)", 
+                @"(<!--\s*(?<RUN>ELSEIF|ELSE|ENDIF|END|IF|LOOP)\s*(?<EXE>.*?)\s*-->)", 
                 @"({SiteLan\[\""(?<LAN>[a-zA-Z0-9]+)\""\]\})",
                 @"({(?<VAL>[a-zA-Z0-9_.]+)\})" 
             };
