@@ -78,8 +78,8 @@ namespace Melleto.Web.Get
                                 _httpWebResponse = (HttpWebResponse)_httpWebRequst.GetResponse();
                                 _httpStream = _httpWebResponse.GetResponseStream();
                                 itemAttac.Filesize = (int)_httpWebResponse.ContentLength;
-                                //判断附件大小
-                                if (itemAttac.Filesize <= ssite.LimFile)
+                                //判断附件大小: an unknown length (-1) is not under the limit
+                                if (itemAttac.Filesize > 0 && itemAttac.Filesize <= ssite.LimFile)
                                 {
                                     itemAttac.Mimetype = _httpWebResponse.ContentType;
 
