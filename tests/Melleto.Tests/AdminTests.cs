@@ -51,7 +51,6 @@ namespace Melleto.Tests
             Assert.Contains("<a id=\"itm_13\">", navbar);
             Assert.Equal("True", Get(client, "Autout"));
             Assert.Equal("", Get(client, "Navbar"));
-            SiteSQL.Conn = "Data Source=" + System.IO.Path.Combine(site.Site, "App_Data", "Melleto.db");
             Assert.Equal(0, new AuthorData().SelectAuthor(1, "", "").ID);
             Assert.Equal("0", Get(client, "Artnew"));
         }
@@ -335,7 +334,6 @@ namespace Melleto.Tests
             string Move(string user, int id) => site.Rpc("mt.setPostCategories", SiteFixture.Str(id.ToString()), SiteFixture.Str(user), SiteFixture.Str(user),
                 "<array><data><value><struct><member><name>categoryId</name><value><string>" + folder + "</string></value></member></struct></value></data></array>");
 
-            SiteSQL.Conn = "Data Source=" + System.IO.Path.Combine(site.Site, "App_Data", "Melleto.db");
             Assert.Equal(0, new RecordData().ValidateArticle(own, strangerId).ID);
             Assert.Equal(own, new RecordData().ValidateArticle(own, writerId).ID);
             Assert.Contains("<div id=\"nErr\">", Get(stranger, $"Artmod&idx={own}"));

@@ -24,7 +24,6 @@ namespace Melleto.Tests
                 // Eleven posts through XML-RPC, then tagged, recommended and access-coded ones written
                 // to the test database with the data layer.
                 for (int i = 1; i <= 11; i++) plain = site.NewPost("Plain post " + i, "<p>Plain body " + i + "</p>");
-                SiteSQL.Conn = "Data Source=" + Path.Combine(site.Site, "App_Data", "Melleto.db");
                 alpha = Insert("Alpha sibling", "", "alpha", false, "");
                 hello = Insert("Hello world", "hello-world", "alpha,beta", true, "");
                 locked = Insert("Locked post", "", "", false, "open-sesame");

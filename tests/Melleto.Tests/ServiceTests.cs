@@ -30,7 +30,6 @@ namespace Melleto.Tests
             lock (typeof(ServiceTests))
             {
                 if (zebra != 0) return;
-                SiteSQL.Conn = "Data Source=" + Path.Combine(site.Site, "App_Data", "Melleto.db");
                 // Folders up to one whose id holds a 0, then articles whose ids pass 255.
                 for (int n = 2; tenth == null || tenth.ID % 10 != 0; n++)
                 {

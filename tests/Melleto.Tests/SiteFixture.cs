@@ -35,6 +35,8 @@ namespace Melleto.Tests
             listener.Stop();
             Url = $"http://127.0.0.1:{Port}/";
             Run("start", Port.ToString(), Site);
+            // Tests that write to the site's database directly use the data layer on it.
+            Data.SiteSQL.Conn = "Data Source=" + Path.Combine(Site, "App_Data", "Melleto.db");
         }
 
         static void Copy(string from, string to)
