@@ -42,7 +42,7 @@ namespace Melleto.Data
                     {
                         if (read.Read())
                         {
-                            aName = Convert.ToString(read.GetString(0));
+                            aName = read.GetString(0);
                         }
                     }
                 }
@@ -71,12 +71,12 @@ namespace Melleto.Data
                         while (reader.Read())
                         {
                             oAuthorItem = new AuthorItem();
-                            oAuthorItem.ID = Convert.ToInt32(reader.GetInt32(0));
-                            oAuthorItem.Grade = Convert.ToByte(reader.GetByte(1));
-                            oAuthorItem.UserName = Convert.ToString(reader.GetString(2));
-                            oAuthorItem.UserMail = Convert.ToString(reader.GetString(3));
-                            oAuthorItem.Publish = Convert.ToDateTime(reader.GetDateTime(4));
-                            oAuthorItem.NumPost = Convert.ToInt32(reader.GetInt32(5));
+                            oAuthorItem.ID = reader.GetInt32(0);
+                            oAuthorItem.Grade = reader.GetByte(1);
+                            oAuthorItem.UserName = reader.GetString(2);
+                            oAuthorItem.UserMail = reader.GetString(3);
+                            oAuthorItem.Publish = reader.GetDateTime(4);
+                            oAuthorItem.NumPost = reader.GetInt32(5);
                             listItem.Add(oAuthorItem);
                         }
                     }
@@ -105,7 +105,7 @@ namespace Melleto.Data
                     intCount = Convert.ToInt32(cmd.ExecuteScalar());
                 }
             }
-            return (intCount == 0) ? false : true;
+            return intCount != 0;
         }
         public bool ExistUsername(string strUsername,int intUserID)
         {
@@ -126,7 +126,7 @@ namespace Melleto.Data
                     intCount = Convert.ToInt32(cmd.ExecuteScalar());
                 }
             }
-            return (intCount == 0) ? false : true;
+            return intCount != 0;
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Melleto.Data
                     intCount = Convert.ToInt32(cmd.ExecuteScalar());
                 }
             }
-            return (intCount == 0) ? false : true;
+            return intCount != 0;
         }
         public bool ExistUsermail(string strUsermail,int intUserID)
         {
@@ -170,7 +170,7 @@ namespace Melleto.Data
                     intCount = Convert.ToInt32(cmd.ExecuteScalar());
                 }
             }
-            return (intCount == 0) ? false : true;
+            return intCount != 0;
         }
         /// <summary>
         /// 读取录用账户
@@ -179,10 +179,10 @@ namespace Melleto.Data
         /// <param name="strPassword">登陆密码</param>
         public AuthorItem SelectAuthor(string strUsername, string strPassword)
         {
-            AuthorItem oAutorItem = new AuthorItem();
+            AuthorItem oAuthorItem = new AuthorItem();
             // An ID of 0 is the "not found" result. Callers test ID rather than null, because a
             // new AuthorItem is always returned.
-            oAutorItem.ID = 0;
+            oAuthorItem.ID = 0;
             SQLiteParameter[] p = { 
                 new SQLiteParameter("@Username", DbType.String, 32) { Value = strUsername },
                 new SQLiteParameter("@Password", DbType.String, 64) { Value = strPassword }
@@ -200,16 +200,16 @@ namespace Melleto.Data
                     {
                         if (loginReader.Read())
                         {
-                            oAutorItem.ID = Convert.ToInt32(loginReader.GetInt32(0));
-                            oAutorItem.Grade = Convert.ToByte(loginReader.GetByte(1));
-                            oAutorItem.UserName = Convert.ToString(loginReader.GetString(2));
-                            oAutorItem.NumPost = Convert.ToInt32(loginReader.GetInt32(3));
-                            oAutorItem.NumComm = Convert.ToInt32(loginReader.GetInt32(4));
+                            oAuthorItem.ID = loginReader.GetInt32(0);
+                            oAuthorItem.Grade = loginReader.GetByte(1);
+                            oAuthorItem.UserName = loginReader.GetString(2);
+                            oAuthorItem.NumPost = loginReader.GetInt32(3);
+                            oAuthorItem.NumComm = loginReader.GetInt32(4);
                         }
                     }
                 }
             }
-            return oAutorItem;
+            return oAuthorItem;
         }
         /// <summary>
         /// 读取录用账户
@@ -220,8 +220,8 @@ namespace Melleto.Data
         /// <param name="bolConserve">是否保持登陆</param>
         public AuthorItem SelectAuthor(string strUsername, string strPassword, string strValidate, bool bolConserve)
         {
-            AuthorItem oAutorItem = new AuthorItem();
-            oAutorItem.ID = 0;
+            AuthorItem oAuthorItem = new AuthorItem();
+            oAuthorItem.ID = 0;
             SQLiteParameter[] p = { 
                 new SQLiteParameter("@Username", DbType.String, 32) { Value = strUsername },
                 new SQLiteParameter("@Password", DbType.String, 64) { Value = strPassword },
@@ -245,25 +245,25 @@ namespace Melleto.Data
                         {
                             if (reader.Read())
                             {
-                                oAutorItem.ID = Convert.ToInt32(reader.GetInt32(0));
-                                oAutorItem.Grade = Convert.ToByte(reader.GetByte(1));
-                                oAutorItem.UserName = Convert.ToString(reader.GetString(2));
-                                oAutorItem.UserMail = Convert.ToString(reader.GetString(3));
-                                oAutorItem.NumPost = Convert.ToInt32(reader.GetInt32(4));
-                                oAutorItem.NumComm = Convert.ToInt32(reader.GetInt32(5));
+                                oAuthorItem.ID = reader.GetInt32(0);
+                                oAuthorItem.Grade = reader.GetByte(1);
+                                oAuthorItem.UserName = reader.GetString(2);
+                                oAuthorItem.UserMail = reader.GetString(3);
+                                oAuthorItem.NumPost = reader.GetInt32(4);
+                                oAuthorItem.NumComm = reader.GetInt32(5);
                                 // The returned item carries the token the caller supplied, so it
                                 // matches what is written to ValiDate below.
-                                oAutorItem.ValiDate = strValidate;
-                                oAutorItem.Conserve = bolConserve;
+                                oAuthorItem.ValiDate = strValidate;
+                                oAuthorItem.Conserve = bolConserve;
                             }
                         }
                         // On a failed login nothing is written, but the transaction still commits
                         // with no changes.
-                        if (oAutorItem.ID != 0)
+                        if (oAuthorItem.ID != 0)
                         {
                             // @Validate and @Conserve are still attached from the first query.
                             // Only @ID needs to be added for the UPDATE.
-                            SQLiteParameter p2 = new SQLiteParameter("@ID", DbType.Int32, 4) { Value = oAutorItem.ID };
+                            SQLiteParameter p2 = new SQLiteParameter("@ID", DbType.Int32, 4) { Value = oAuthorItem.ID };
                             cmd.Parameters.Add(p2);
                             cmd.CommandText = "UPDATE BT_Member SET ValiDate=@Validate,Conserve=@Conserve WHERE ID=@ID";
                             cmd.ExecuteNonQuery();
@@ -272,7 +272,7 @@ namespace Melleto.Data
                     transaction.Commit();
                 }
             }
-            return oAutorItem;
+            return oAuthorItem;
         }
         /// <summary>
         /// 退出登陆
@@ -302,8 +302,8 @@ namespace Melleto.Data
         /// <param name="strNewValidate">新验证码</param>
         public AuthorItem SelectAuthor(int intUserID, string strOldValidate, string strNewValidate)
         {
-            AuthorItem oAutorItem = new AuthorItem();
-            oAutorItem.ID = 0;
+            AuthorItem oAuthorItem = new AuthorItem();
+            oAuthorItem.ID = 0;
             SQLiteParameter[] p = { 
                 new SQLiteParameter("@ID", DbType.Int32, 4){ Value = intUserID },
                 new SQLiteParameter("@OldValidate", DbType.String, 64){ Value = strOldValidate },
@@ -325,21 +325,21 @@ namespace Melleto.Data
                         {
                             if (reader.Read())
                             {
-                                oAutorItem.ID = Convert.ToInt32(reader.GetInt32(0));
-                                oAutorItem.Grade = Convert.ToByte(reader.GetByte(1));
-                                oAutorItem.UserName = Convert.ToString(reader.GetString(2));
-                                oAutorItem.UserMail = Convert.ToString(reader.GetString(3));
-                                oAutorItem.NumPost = Convert.ToInt32(reader.GetInt32(4));
-                                oAutorItem.NumComm = Convert.ToInt32(reader.GetInt32(5));
-                                oAutorItem.Conserve = Convert.ToBoolean(reader.GetBoolean(6));
+                                oAuthorItem.ID = reader.GetInt32(0);
+                                oAuthorItem.Grade = reader.GetByte(1);
+                                oAuthorItem.UserName = reader.GetString(2);
+                                oAuthorItem.UserMail = reader.GetString(3);
+                                oAuthorItem.NumPost = reader.GetInt32(4);
+                                oAuthorItem.NumComm = reader.GetInt32(5);
+                                oAuthorItem.Conserve = reader.GetBoolean(6);
                             }
                         }
                         // Passing a null or empty new token checks the session without rotating
                         // it. In that case ValiDate stays unset on the returned item, though the
                         // stored token is unchanged.
-                        if (oAutorItem.ID != 0 && !String.IsNullOrEmpty(strNewValidate))
+                        if (oAuthorItem.ID != 0 && !String.IsNullOrEmpty(strNewValidate))
                         {
-                            oAutorItem.ValiDate = strNewValidate;
+                            oAuthorItem.ValiDate = strNewValidate;
                             // @NewValidate and @ID were already bound before the SELECT, so the
                             // same command is reused for the rotation.
                             cmd.CommandText = "UPDATE BT_Member SET Validate=@NewValidate WHERE ID=@ID";
@@ -349,7 +349,7 @@ namespace Melleto.Data
                     transaction.Commit();
                 }
             }
-            return oAutorItem;
+            return oAuthorItem;
         }
 
         #endregion
@@ -417,7 +417,7 @@ namespace Melleto.Data
         /// 删除用户
         /// </summary>
         /// <param name="intAutID">用户ID</param>
-        public int DeleteAutor(int intAutID)
+        public int DeleteAuthor(int intAutID)
         {
             SQLiteParameter p1 = new SQLiteParameter("@aID", DbType.Int32, 4) { Value = intAutID };
             using (SQLiteConnection conn = new SQLiteConnection(_Conn))
@@ -466,32 +466,32 @@ namespace Melleto.Data
         /// <param name="intUserID">账户ID</param>
         public AuthorItem SelectAuthor(int intUserID)
         {
-            AuthorItem oAutorItem = new AuthorItem();
-            oAutorItem.ID = 0;
+            AuthorItem oAuthorItem = new AuthorItem();
+            oAuthorItem.ID = 0;
             SQLiteParameter p1 = new SQLiteParameter("@ID", DbType.Int32, 4) { Value = intUserID };
             using (SQLiteConnection conn = new SQLiteConnection(_Conn))
             {
                 conn.Open();
-                using (SQLiteCommand readeAuthor = conn.CreateCommand())
+                using (SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    readeAuthor.Parameters.Add(p1);
+                    cmd.Parameters.Add(p1);
                     // Unlike the other reads, this one returns the stored PassWord, so an edit
                     // form can send it back unchanged through UpdateAuthor.
-                    readeAuthor.CommandText = "SELECT ID,UserName,PassWord,UserMail,Grade FROM BT_Member WHERE ID=@ID";
-                    using (SQLiteDataReader reader = readeAuthor.ExecuteReader())
+                    cmd.CommandText = "SELECT ID,UserName,PassWord,UserMail,Grade FROM BT_Member WHERE ID=@ID";
+                    using (SQLiteDataReader reader = cmd.ExecuteReader())
                     {
                         if (reader.Read())
                         {
-                            oAutorItem.ID = Convert.ToInt32(reader.GetInt32(0));
-                            oAutorItem.UserName = Convert.ToString(reader.GetString(1));
-                            oAutorItem.PassWord = Convert.ToString(reader.GetString(2));
-                            oAutorItem.UserMail = Convert.ToString(reader.GetString(3));
-                            oAutorItem.Grade = Convert.ToByte(reader.GetByte(4));
+                            oAuthorItem.ID = reader.GetInt32(0);
+                            oAuthorItem.UserName = reader.GetString(1);
+                            oAuthorItem.PassWord = reader.GetString(2);
+                            oAuthorItem.UserMail = reader.GetString(3);
+                            oAuthorItem.Grade = reader.GetByte(4);
                         }
                     }
                 }
             }
-            return oAutorItem;
+            return oAuthorItem;
         }
         /// <summary>
         /// 确认用户权限
@@ -513,7 +513,7 @@ namespace Melleto.Data
                     {
                         if (reader.Read())
                         {
-                            intGrade = Convert.ToByte(reader.GetByte(0));
+                            intGrade = reader.GetByte(0);
                         }
                     }
                 }

@@ -140,7 +140,7 @@ namespace Melleto.Web.Adm
                     }
                     // The member's articles and comments go with it: recount the comments of the
                     // other articles and the folders' posts, and drop every cache built from them.
-                    new AuthorData().DeleteAutor( intDele );
+                    new AuthorData().DeleteAuthor( intDele );
                     SchemeData sdbStat = new SchemeData();
                     sdbStat.ReferStatus( 3 );
                     sdbStat.ReferStatus( 4 );
