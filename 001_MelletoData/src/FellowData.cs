@@ -257,9 +257,9 @@ namespace Melleto.Data
                             // ID 0 means no earlier row was found.
                             if (nID != 0)
                             {
-                                SQLiteParameter params3 = new SQLiteParameter("@sID", DbType.Int32, 4);
-                                params3.Value = nID;
-                                myComm.Parameters.Add(params3);
+                                SQLiteParameter param3 = new SQLiteParameter("@sID", DbType.Int32, 4);
+                                param3.Value = nID;
+                                myComm.Parameters.Add(param3);
 
                                 // The two rows swap their Sorting values, also across a gap: 5 and 2
                                 // become 2 and 5.

@@ -12,10 +12,7 @@ namespace Melleto.Data
         private string _Explain;
         private string _Address;
         private DateTime _Publish;
-        /// <summary>
-        /// The field is spelled _Sotring while the property is Sorting; both name the same value.
-        /// </summary>
-        private int _Sotring;
+        private int _Sorting;
 
         public int ID { get { return _ID; } set { _ID = value; } }			    //编号
 
@@ -33,6 +30,6 @@ namespace Melleto.Data
         /// <summary>
         /// A value of 0 makes DeleteFellow treat the row as missing.
         /// </summary>
-        public int Sorting { get { return _Sotring; } set { _Sotring = value; } }			//排序编号
+        public int Sorting { get { return _Sorting; } set { _Sorting = value; } }			//排序编号
     }
 }

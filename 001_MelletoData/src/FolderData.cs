@@ -51,7 +51,7 @@ namespace Melleto.Data
         }
 
 		/// <summary>
-		/// Inserts a folder and returns its ID as the highest ID in the table after the insert.
+		/// Inserts a folder and returns the new row's ID.
 		/// </summary>
 		public int InsertFolder(FolderItem oFolder)
         {
@@ -65,7 +65,7 @@ namespace Melleto.Data
             sqlParams[2] = new SQLiteParameter("@Sorting", DbType.Int32, 4);
             sqlParams[2].Value = oFolder.Sorting;
 			
-			int intMax = 0;
+			int intID = 0;
             using (SQLiteConnection oConn = new SQLiteConnection(_Conn))
             {
                 oConn.Open();
@@ -78,10 +78,10 @@ namespace Melleto.Data
 
                     // The row this connection has just inserted.
                     oSql.CommandText = "SELECT last_insert_rowid()";
-                    intMax = Convert.ToInt32(oSql.ExecuteScalar());
+                    intID = Convert.ToInt32(oSql.ExecuteScalar());
                 }
             }
-			return intMax;
+			return intID;
         }
 
 		/// <summary>

@@ -6,16 +6,13 @@ namespace Melleto.Data
     public class FolderItem
     {
         private int _ID;
-        /// <summary>
-        /// The field is spelled _Loacle while the property is Locale; both name the same value.
-        /// </summary>
-        private string _Loacle;
+        private string _Locale;
         private string _Caption;
         private int _NumPost;
         private int _Sorting;
 
         public int ID { get { return _ID; } set { _ID = value; } }              // 编号
-        public string Locale { get { return _Loacle; } set { _Loacle = value; } }   // 本地标识,Click
+        public string Locale { get { return _Locale; } set { _Locale = value; } }   // 本地标识,Click
         public string Caption { get { return _Caption; } set { _Caption = value; } }    // 文件夹名
         public int NumPost { get { return _NumPost; } set { _NumPost = value; } }       // 文章数
         public int Sorting { get { return _Sorting; } set { _Sorting = value; } }       // 排序顺序

@@ -2015,7 +2015,7 @@ namespace Melleto.Data
 			RecordList oItemList = new RecordList();
 			string strTickID = "SELECT Article FROM BT_Labels WHERE 1=0";
 			string strComma = string.Empty;
-			string strComm2 = string.Empty;
+			string strSeparator = string.Empty;
 			string[] strTicks = strLabs.Split(',');
 			SQLiteParameter[] myTicks = new SQLiteParameter[strTicks.Length];
 			for (int i = 0; i < strTicks.Length; i++) {
@@ -2031,8 +2031,8 @@ namespace Melleto.Data
 					myCmd.CommandText = strTickID;
 					using (SQLiteDataReader myReader = myCmd.ExecuteReader()) {
 						while (myReader.Read()) {
-							strComma = strComma + strComm2 + myReader.GetString(0);
-							strComm2 = ",";
+							strComma = strComma + strSeparator + myReader.GetString(0);
+							strSeparator = ",";
 						}
 					}
 				}

@@ -48,14 +48,14 @@ namespace Melleto.Data
         /// <returns></returns>
         public string Serialize()
         {
-            string retVal = string.Empty, tProgress = string.Empty;
+            string retVal = string.Empty, tSeparator = string.Empty;
             foreach (TicketItem tIm in List)
             {
                 //判断是否是空白节点或空串
                 if (!string.IsNullOrEmpty(tIm.Caption))
                 {
-                    retVal += tProgress + tIm.Caption.Trim();
-                    tProgress = ",";
+                    retVal += tSeparator + tIm.Caption.Trim();
+                    tSeparator = ",";
                 }
             }
             return retVal;
