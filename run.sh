@@ -87,7 +87,7 @@ start() {
 	[ -f "$site/bin/Melleto.Web.dll" ] || build
 	mkdir -p "$run/tmp" "$site/App_Data" "$site/Client/Fonts"
 	# The database is made from the schema and first-start rows when it is missing.
-	[ -f "$site/App_Data/Melleto.db" ] || sqlite3 "$site/App_Data/Melleto.db" < "$ROOT/001_MelletoData/Melleto.sql"
+	[ -f "$site/App_Data/Melleto.db" ] || sqlite3 "$site/App_Data/Melleto.db" < "$ROOT/Melleto.Data/Melleto.sql"
 	# The captcha draws with this font.
 	[ -f "$site/Client/Fonts/Monaco.ttf" ] || cp /usr/share/fonts/truetype/dejavu/DejaVuSansMono.ttf "$site/Client/Fonts/Monaco.ttf"
 	sed -i "s#key=\"SiteNeturl\" value=\"[^\"]*\"#key=\"SiteNeturl\" value=\"http://127.0.0.1:$port/\"#" "$site/Web.config"
