@@ -46,7 +46,7 @@ namespace Melleto.Web.Adm
                     FolderItem fitFol = new FolderItem();
                     fitFol.Caption = SiteFun.ParseStr( Request.Form["cName"] );
                     fitFol.Locale = SiteFun.ParseStr( Request.Form["cLink"] );
-                    if ( Author.Grade < 2 )
+                    if ( Author.Grade < AdmEumGrad.Manager )
                     {
                         Response.Write( "0你没有权限操作分类" );
                         break;
@@ -83,7 +83,7 @@ namespace Melleto.Web.Adm
                     fitCaa.ID = SiteFun.ParseInt( Request.Form["cID"] );
                     fitCaa.Caption = SiteFun.ParseStr( Request.Form["cName"] );
                     fitCaa.Locale = SiteFun.ParseStr( Request.Form["cLink"] );
-                    if ( Author.Grade < 2 )
+                    if ( Author.Grade < AdmEumGrad.Manager )
                     {
                         Response.Write( "0你没有权限操作分类" );
                         break;
@@ -119,7 +119,7 @@ namespace Melleto.Web.Adm
 
                 case 3:
                     int intRise = SiteFun.ParseInt( Request.QueryString["idx"] );
-                    if ( Author.Grade < 2 )
+                    if ( Author.Grade < AdmEumGrad.Manager )
                     {
                         Response.Write( "0你没有权限操作分类" );
                         break;
@@ -141,7 +141,7 @@ namespace Melleto.Web.Adm
 
                 case 4:
                     int intDele = SiteFun.ParseInt( Request.QueryString["idx"] );
-                    if ( Author.Grade < 2 )
+                    if ( Author.Grade < AdmEumGrad.Manager )
                     {
                         Response.Write( "0你没有权限操作分类" );
                         break;

@@ -19,9 +19,9 @@ namespace Melleto.Web.Adm {
             CheckAuthor();
 
             // 权限验证
-            if (Author.Grade < 2) {
+            if (Author.Grade < AdmEumGrad.Manager) {
                 Response.Write("你没有权限进行数据管理操作");
-                // Response.End stops the request here, so users below grade 2 never reach either
+                // Response.End stops the request here, so users below Manager never reach either
                 // switch.
                 Response.End();
             }

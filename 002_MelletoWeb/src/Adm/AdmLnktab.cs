@@ -14,7 +14,7 @@ namespace Melleto.Web.Adm {
 		/// 输出
 		/// </summary>
 		public void OutWrite() {
-			// Every action below runs only after this author check; each then also needs Grade 2
+			// Every action below runs only after this author check; each then also needs Manager
 			// or higher.
 			CheckAuthor();
 
@@ -31,7 +31,7 @@ namespace Melleto.Web.Adm {
 				cFellowItem.Address =	SiteFun.ParseStr( Request.Form["nLink"] );
 
 				//检查角色权限
-				if ( this.Author.Grade < 2 ) {
+				if ( this.Author.Grade < AdmEumGrad.Manager ) {
 					// Replies start with "1" for success or "0" for failure, and the rest is the
 					// markup or message the client script shows.
 					Response.Write( "0你没有权限操作友情链接" );
@@ -71,7 +71,7 @@ namespace Melleto.Web.Adm {
 				cFellowItem.Caption =	SiteFun.ParseStr( Request.Form["nName"] );
 				cFellowItem.Address =	SiteFun.ParseStr( Request.Form["nLink"] );
 
-				if ( this.Author.Grade < 2 ) {
+				if ( this.Author.Grade < AdmEumGrad.Manager ) {
 					Response.Write( "0你没有权限操作友情链接" );
 					return;
 				}
@@ -107,7 +107,7 @@ namespace Melleto.Web.Adm {
 				//提升链接
 				Int32 intIDX = SiteFun.ParseInt( Request.QueryString["idx"] );
 
-				if ( this.Author.Grade < 2 ) {
+				if ( this.Author.Grade < AdmEumGrad.Manager ) {
 					Response.Write( "0你没有权限操作友情链接" );
 					return;
 				}
@@ -138,7 +138,7 @@ namespace Melleto.Web.Adm {
 				//删除链接
 				Int32 intIDX	=	SiteFun.ParseInt( Request.QueryString["idx"] );
 
-				if ( this.Author.Grade < 2 ) {
+				if ( this.Author.Grade < AdmEumGrad.Manager ) {
 					Response.Write( "0你没有权限操作友情链接" );
 					return;
 				}

@@ -14,7 +14,7 @@ namespace Melleto.Web.Adm
             SevMailItem oNV;
             if (Request.Form.Count > 0)
             {
-                if (Author.Grade < 2)
+                if (Author.Grade < AdmEumGrad.Manager)
                 { Response.Write("0你没有权限操作邮件服务器"); return; }
 
                 oNV = new SevMailItem();
