@@ -125,15 +125,15 @@ namespace Melleto.Web {
         public static void SetVisit() {
             HttpRequest oReq = HttpContext.Current.Request;
             HttpCookie oIni = oReq.Cookies[SiteDat.Cookie + "_Init"];
-            string strVisiter = GetVisit();
+            string strVisitor = GetVisit();
 
-            if (oIni == null || oIni.Values["uIP"] != strVisiter) {
+            if (oIni == null || oIni.Values["uIP"] != strVisitor) {
 
                 oIni = new HttpCookie(SiteDat.Cookie + "_Init");
                 oIni.Domain = SiteDat.Domain;
                 oIni.Path = SiteDat.Relurl;
                 oIni.Expires = DateTime.Now.AddMinutes(15);
-                oIni.Values["uIP"] = strVisiter;
+                oIni.Values["uIP"] = strVisitor;
                 HttpContext.Current.Response.Cookies.Set(oIni);
 
                 string strAgent = oReq.UserAgent;

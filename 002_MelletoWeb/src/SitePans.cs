@@ -151,7 +151,7 @@ namespace Melleto.Web {
                 foreach (RemarkItem oRV in SiteLoad.RecentComment)
                 {
                     oLocale = string.IsNullOrEmpty(oRV.Parent.Locale) ? oRV.Parent.ID.ToString() : oRV.Parent.Locale;
-                    oSummary = SiteFun.BreakStr(string.IsNullOrEmpty(oRV.Content) ? SiteDat.GetLan("CommentNoText").ToString() : 
+                    oSummary = SiteFun.BreakStr(string.IsNullOrEmpty(oRV.Content) ? SiteDat.GetLan("CommentNoText") : 
                             FunUBB.Clear(oRV.Content), 60);
                     stb.AppendFormat("<li><a href=\"{0}Article/{1}.aspx#CommentAnchor_{5}\" title=\"{6}\r{3} by {4}\">{2}</a></li>",
                             SiteDat.Relurl, oLocale, SiteFun.HtmlEncode(oSummary), oRV.Publish.ToString(oSiteSet.FormatsDT), SiteFun.HtmlEncode(oRV.UserName),

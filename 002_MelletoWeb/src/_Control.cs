@@ -69,13 +69,13 @@ namespace Melleto.Web
                     //用于下载数据备份
                 case "Downbak":
                     if (SiteLoad.GetAdmin().ID != 0 && SiteLoad.GetAdmin().Grade > AdmEumGrad.Publisher)
-                        Melleto.Web.Adm._AdmStat.DbResDown(SiteFun.ParseStr(context.Request.QueryString["dat"])); break;
+                        _AdmStat.DbResDown(SiteFun.ParseStr(context.Request.QueryString["dat"])); break;
                     //用于手动调用升级服务
                 case "Automat":
                     if (SiteLoad.GetAdmin().ID != 0 && SiteLoad.GetAdmin().Grade > AdmEumGrad.Publisher)
                     {
                         string strLckCod = SiteFun.RandomStr(9);
-                        Melleto.Web.Adm._AdmStat.SetLockFile(strLckCod);//文件
+                        _AdmStat.SetLockFile(strLckCod);//文件
                         SiteLoad.LockCookieSet(strLckCod);//会话
                         if (SiteFun.ParseStr(context.Request.QueryString["exe"]) == "Hand")
                         {

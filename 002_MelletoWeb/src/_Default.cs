@@ -100,8 +100,8 @@ namespace Melleto.Web
                 Response.Write( "<center id=\"showde\">Processed in " );
                 Response.Write( ( ( float )( DateTime.Now - HttpContext.Current.Timestamp ).TotalSeconds ).ToString( "0.000" ) );
                 Response.Write( " second(s), Memeory usage " );
-                long intTemp = System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 / 1024;
-                Response.Write( ( intTemp / 1024.0 ).ToString( "0.00" ) + " M" );
+                long lngWorkingSet = System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 / 1024;
+                Response.Write( ( lngWorkingSet / 1024.0 ).ToString( "0.00" ) + " M" );
                 Response.Write( "</center>" );
             }
             Response.End();

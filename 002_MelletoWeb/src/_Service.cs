@@ -22,8 +22,8 @@ namespace Melleto.Web {
 
                 case "SetATT": new Set.SiteSetATT().OutWrite(objRequest.Files["NewFile"]); break;
                 case "GetATT": new Get.SiteGetATT().OutWrite(Core.SiteFun.ParseBte(objRequest.QueryString["nat"]), Core.SiteFun.ParseInt(objRequest.QueryString["idx"])); break;
-                case "Search": int intPN = new Get.SiteGetSRH(objRequest.Form).OutResult;
-                    objResponse.Redirect(Core.SiteDat.Relurl + "Search/Idx_" + intPN.ToString() + ".aspx"); break;
+                case "Search": int intSearchID = new Get.SiteGetSRH(objRequest.Form).OutResult;
+                    objResponse.Redirect(Core.SiteDat.Relurl + "Search/Idx_" + intSearchID.ToString() + ".aspx"); break;
 
                 case "Feedrss": new Get.SiteGetRSS().OutWrite(Core.SiteFun.ParseStr(objRequest.QueryString["var"])); break;
                 case "Commrss": new Get.SiteComCRS().OutWrite(Core.SiteFun.ParseStr(objRequest.QueryString["var"])); break;

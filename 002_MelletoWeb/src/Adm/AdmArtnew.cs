@@ -11,7 +11,7 @@ namespace Melleto.Web.Adm {
         public void OutWrite() {
             CheckAuthor();
 
-            if (Author.Grade < 1) {
+            if (Author.Grade < AdmEumGrad.Publisher) {
                 Response.Write("你没有权限发表文章");
                 return;
             }
@@ -81,16 +81,13 @@ namespace Melleto.Web.Adm {
                             string strUrl = string.Format("url={0}Article/{1}.aspx&blog_name={2}&title={3}&excerpt={4}", SiteDat.Neturl, oneArticle.ID, SiteFun.UrlEncode(SiteLoad.Scheme.Caption), SiteFun.UrlEncode(oneArticle.Problem), SiteFun.UrlEncode(SiteFun.BreakStr(oneArticle.Grabble, 210)));
 
                             string strValid = string.Empty;
-                            string strItem = string.Empty;
                             oneArticle.Tacback = string.Empty;
                             FunTBS oTrack = new FunTBS();
                             foreach (string item in aUrl) {
                                 if (SiteFun.CheckLink(item)) {
-                                    strItem = item;
-
                                     bool bAct;
                                     string strMsg;
-                                    oTrack.NoticeInfo(oTrack.NoticePost(strItem, strUrl), out bAct, out strMsg);
+                                    oTrack.NoticeInfo(oTrack.NoticePost(item, strUrl), out bAct, out strMsg);
                                     if (!bAct) { oneArticle.Tacback += strValid + item; strValid = "\r\n"; }
                                     s_Mistake += "<li>" + strMsg + "</li>";
                                 }

@@ -43,8 +43,8 @@ namespace Melleto.Web.Adm
                 riItem.PassWord = SiteFun.SHAEncode(riItem.PassWord);
                 riItem.ValiDate = SiteFun.SHAEncode(riItem.ValiDate);
 
-                AuthorData ydData = new AuthorData();
-                riItem = ydData.SelectAuthor(riItem.UserName, riItem.PassWord, riItem.ValiDate, riItem.Conserve);
+                AuthorData oAuthorData = new AuthorData();
+                riItem = oAuthorData.SelectAuthor(riItem.UserName, riItem.PassWord, riItem.ValiDate, riItem.Conserve);
                 if (riItem.ID != 0)
                 {
                     SiteLoad.SetAdmin(riItem);

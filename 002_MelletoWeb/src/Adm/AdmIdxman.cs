@@ -30,8 +30,8 @@ namespace Melleto.Web.Adm
 			Response.Write("</h4><ul>");
 			Response.Write("<li><span>系统" + SiteDat.GetLan("Version") + SiteDat.GetLan("MarksColon") + "</span>" + oCurVersion + "</li>");
 			Response.Write("<li><span>最新版本：</span><b id=\"CurVersion\">" + SiteFun.HtmlEncode(oLastVersion) + "</b>");
-			// Only authors with grade 2 or more see upgrade links.
-			if (this.Author.Grade >= 2)
+			// Only Managers see upgrade links.
+			if (this.Author.Grade >= AdmEumGrad.Manager)
 			{
 				// This string is the exact failure value GetMelletoLastVersion returns, so the two
 				// must stay the same.
@@ -54,7 +54,7 @@ namespace Melleto.Web.Adm
 			Response.Write(SiteDat.GetLan("ServerInfo"));
 			Response.Write("</h4><ul>");
 			Response.Write("<li><span>" + SiteDat.GetLan("ServerTime") + SiteDat.GetLan("MarksColon") + "</span>" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "</li>");
-			Response.Write(string.Format("<li><span>{0}{1}</span>{2}</li>", SiteDat.GetLan("ServerName"), SiteDat.GetLan("MarksColon"), HttpContext.Current.Server.MachineName.ToString()));
+			Response.Write(string.Format("<li><span>{0}{1}</span>{2}</li>", SiteDat.GetLan("ServerName"), SiteDat.GetLan("MarksColon"), HttpContext.Current.Server.MachineName));
 			Response.Write(string.Format("<li><span>{0}{1}</span>{2}</li>", SiteDat.GetLan("ServerOS"), SiteDat.GetLan("MarksColon"), Environment.OSVersion.ToString()));
 			Response.Write(string.Format("<li><span>IIS {0}{1}</span>{2}</li>", SiteDat.GetLan("Version"), SiteDat.GetLan("MarksColon"), HttpContext.Current.Request.ServerVariables["Server_SoftWare"].ToString()));
 			Response.Write(string.Format("<li><span>.NET Framework {0}{1}</span>{2}</li>", SiteDat.GetLan("Version"), SiteDat.GetLan("MarksColon"), Environment.Version.ToString()));
@@ -62,7 +62,7 @@ namespace Melleto.Web.Adm
 
 			// Masking with Int32.MaxValue keeps the value non-negative once TickCount wraps past
 			// about 24.9 days.
-			TimeSpan SystemRunTime = TimeSpan.FromMilliseconds((double)(Environment.TickCount & Int32.MaxValue));
+			TimeSpan SystemRunTime = TimeSpan.FromMilliseconds(Environment.TickCount & Int32.MaxValue);
 			Response.Write(string.Format("<li><span>{0}{1}</span>{2} {3} {4} {5} {6} {7}</li>", SiteDat.GetLan("StartRunTime"), SiteDat.GetLan("MarksColon"), SystemRunTime.Days, SiteDat.GetLan("Days"), SystemRunTime.Hours, SiteDat.GetLan("Hours"), SystemRunTime.Minutes, SiteDat.GetLan("Minutes")));
 			// The value is in KB.
 			long myWorkingSet = Process.GetCurrentProcess().WorkingSet64/1024;
@@ -75,7 +75,7 @@ namespace Melleto.Web.Adm
 		//权限等级
 		private string GetCurrentTrustLevel()
 		{
-			AspNetHostingPermissionLevel strTLevel = AspNetHostingPermissionLevel.None;
+			AspNetHostingPermissionLevel oLevel = AspNetHostingPermissionLevel.None;
 			// Levels are tried from highest to lowest, and the first Demand that does not throw is
 			// reported.
 			foreach (AspNetHostingPermissionLevel TLevel in new AspNetHostingPermissionLevel[] {AspNetHostingPermissionLevel.Unrestricted, AspNetHostingPermissionLevel.High, AspNetHostingPermissionLevel.Medium, AspNetHostingPermissionLevel.Low, AspNetHostingPermissionLevel.Minimal})
@@ -88,10 +88,10 @@ namespace Melleto.Web.Adm
 				{
 					continue;
 				}
-				strTLevel = TLevel;
+				oLevel = TLevel;
 				break;
 			}
-			switch (strTLevel)
+			switch (oLevel)
 			{
 				case AspNetHostingPermissionLevel.Minimal:
 				  return "最小权限 - Minimal Trust";

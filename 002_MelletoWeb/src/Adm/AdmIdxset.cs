@@ -25,7 +25,7 @@ namespace Melleto.Web.Adm
 				buPost.Contact=Melleto.Core.SiteFun.ParseStr(Request.Form["seMail"]);
 
 				//权限判断
-				if(Author.Grade<2)
+				if(Author.Grade < AdmEumGrad.Manager)
 				{
 					// Every reply on the save path starts with "0" for failure or "1" for success,
 					// followed by the message text, so the client can branch on the first
@@ -69,18 +69,18 @@ namespace Melleto.Web.Adm
 				buPost.FormatsDT=Melleto.Core.SiteFun.ParseStr(Request.Form["seDteFA"]);
 
 				//默认数值
-				byte buiInt=10;
+				byte buDefaultPG=10;
 				// A zero upload limit falls back to 1024000, so an empty or unparsable seFint
 				// never stores zero.
 				buPost.LimFile=buPost.LimFile==0?1024000:buPost.LimFile;
 				// Each page size that parsed to zero falls back to 10, so an empty field never
 				// stores a zero page size.
-				buPost.ArticlePG=buPost.ArticlePG==0?buiInt:buPost.ArticlePG;
-				buPost.CommentPG=buPost.CommentPG==0?buiInt:buPost.CommentPG;
-				buPost.FeedrssPG=buPost.FeedrssPG==0?buiInt:buPost.FeedrssPG;
-				buPost.RecentsPG=buPost.RecentsPG==0?buiInt:buPost.RecentsPG;
-				buPost.RecommsPG=buPost.RecommsPG==0?buiInt:buPost.RecommsPG;
-				buPost.RemarksPG=buPost.RemarksPG==0?buiInt:buPost.RemarksPG;
+				buPost.ArticlePG=buPost.ArticlePG==0?buDefaultPG:buPost.ArticlePG;
+				buPost.CommentPG=buPost.CommentPG==0?buDefaultPG:buPost.CommentPG;
+				buPost.FeedrssPG=buPost.FeedrssPG==0?buDefaultPG:buPost.FeedrssPG;
+				buPost.RecentsPG=buPost.RecentsPG==0?buDefaultPG:buPost.RecentsPG;
+				buPost.RecommsPG=buPost.RecommsPG==0?buDefaultPG:buPost.RecommsPG;
+				buPost.RemarksPG=buPost.RemarksPG==0?buDefaultPG:buPost.RemarksPG;
 
 				//清除缓存
 				Melleto.Data.SchemeItem buItem=Melleto.Web.SiteLoad.Scheme;
@@ -110,7 +110,7 @@ namespace Melleto.Web.Adm
 			}
 
 			//取得数据
-			Melleto.Data.SchemeItem buItem0=Melleto.Web.SiteLoad.Scheme;
+			Melleto.Data.SchemeItem buCurrent=Melleto.Web.SiteLoad.Scheme;
 
 			//表单
 			Response.Write("<div id=\"AdmIdxset\"><form id=\"seForm\">");
@@ -119,36 +119,36 @@ namespace Melleto.Web.Adm
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seName\">{0}{1}</label><input type=\"text\" id=\"seName\" name=\"seName\" size=\"32\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("SiteName"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				Melleto.Core.SiteFun.HtmlEncode(buItem0.Caption))
+				Melleto.Core.SiteFun.HtmlEncode(buCurrent.Caption))
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seMail\">{0}{1}</label><input type=\"text\" id=\"seMail\" name=\"seMail\" size=\"32\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("SiteContact"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				Melleto.Core.SiteFun.HtmlEncode(buItem0.Contact))
+				Melleto.Core.SiteFun.HtmlEncode(buCurrent.Contact))
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seDesc\">{0}{1}</label><textarea id=\"seDesc\" name=\"seDesc\" cols=\"52\" rows=\"2\">{2}</textarea></p>",
 				Melleto.Core.SiteDat.GetLan("SiteDesc"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				Melleto.Core.SiteFun.HtmlEncode(buItem0.Explain))
+				Melleto.Core.SiteFun.HtmlEncode(buCurrent.Explain))
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seWord\">{0}{1}</label><textarea id=\"seWord\" name=\"seWord\" cols=\"52\" rows=\"2\">{2}</textarea></p>",
 				Melleto.Core.SiteDat.GetLan("SiteWord"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				Melleto.Core.SiteFun.HtmlEncode(buItem0.Keyword))
+				Melleto.Core.SiteFun.HtmlEncode(buCurrent.Keyword))
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seBecd\">{0}{1}</label><input type=\"text\" id=\"seBecd\" name=\"seBecd\" size=\"32\" value=\"{2}\" /></p>",
 					Melleto.Core.SiteDat.GetLan("SiteBeian"),
 					Melleto.Core.SiteDat.GetLan("MarksColon"),
-					Melleto.Core.SiteFun.HtmlEncode(buItem0.MiBeian))
+					Melleto.Core.SiteFun.HtmlEncode(buCurrent.MiBeian))
 			);
 			// Both checkboxes post the value "True", which ParseBol reads back on submit; {0} and
 			// {1} are passed but not used by this format string.
 			Response.Write(string.Format("<p class=\"chk\"><label for=\"seDmre\"><input type=\"checkbox\" id=\"seDmre\" name=\"seDmre\" value=\"True\"{2} />{3}</label><label for=\"seAnre\"><input type=\"checkbox\" id=\"seAnre\" name=\"seAnre\" value=\"True\"{4} />{5}</label></p>",
 					Melleto.Core.SiteDat.GetLan("Attribute"),
 					Melleto.Core.SiteDat.GetLan("MarksColon"),
-					buItem0.Closure?" checked=\"checked\"":string.Empty,
+					buCurrent.Closure?" checked=\"checked\"":string.Empty,
 					Melleto.Core.SiteDat.GetLan("IsClosed"),
-					buItem0.Antirub?" checked=\"checked\"":string.Empty,
+					buCurrent.Antirub?" checked=\"checked\"":string.Empty,
 					Melleto.Core.SiteDat.GetLan("CommentFilter"))
 			);
 			
@@ -157,49 +157,49 @@ namespace Melleto.Web.Adm
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seFint\">{0}{1}</label><input type=\"text\" id=\"seFint\" name=\"seFint\" size=\"12\" value=\"{2}\" /></p>",
 					Melleto.Core.SiteDat.GetLan("LimFiles"),
 					Melleto.Core.SiteDat.GetLan("MarksColon"),
-					buItem0.LimFile.ToString())
+					buCurrent.LimFile.ToString())
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seFext\">{0}{1}</label><input type=\"text\" id=\"seFext\" name=\"seFext\" size=\"56\" value=\"{2}\" /></p>",
 					Melleto.Core.SiteDat.GetLan("ExtFiles"),
 					Melleto.Core.SiteDat.GetLan("MarksColon"),
-					Melleto.Core.SiteFun.HtmlEncode(buItem0.ExtFile))
+					Melleto.Core.SiteFun.HtmlEncode(buCurrent.ExtFile))
 			);
 			// Field names here must match the keys read on submit; seArtNM, seRecNM and seRemNM
 			// feed RecentsPG, RecommsPG and RemarksPG.
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seArtPG\">{0}{1}</label><input type=\"text\" id=\"seArtPG\" name=\"seArtPG\" size=\"4\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("ArticlePG"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				buItem0.ArticlePG.ToString())
+				buCurrent.ArticlePG.ToString())
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seRemPG\">{0}{1}</label><input type=\"text\" id=\"seRemPG\" name=\"seRemPG\" size=\"4\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("CommentPG"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				buItem0.CommentPG.ToString())
+				buCurrent.CommentPG.ToString())
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seRssPG\">{0}{1}</label><input type=\"text\" id=\"seRssPG\" name=\"seRssPG\" size=\"4\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("FeedrssPG"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				buItem0.FeedrssPG.ToString())
+				buCurrent.FeedrssPG.ToString())
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seArtNM\">{0}{1}</label><input type=\"text\" id=\"seArtNM\" name=\"seArtNM\" size=\"4\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("RecentsPG"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				buItem0.RecentsPG.ToString())
+				buCurrent.RecentsPG.ToString())
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seRecNM\">{0}{1}</label><input type=\"text\" id=\"seRecNM\" name=\"seRecNM\" size=\"4\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("RecommsPG"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				buItem0.RecommsPG.ToString())
+				buCurrent.RecommsPG.ToString())
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seRemNM\">{0}{1}</label><input type=\"text\" id=\"seRemNM\" name=\"seRemNM\" size=\"4\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("RemarksPG"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				buItem0.RemarksPG.ToString())
+				buCurrent.RemarksPG.ToString())
 			);
 			Response.Write(string.Format("<p class=\"iut\"><label for=\"seDteFA\">{0}{1}</label><input type=\"text\" id=\"seDteFA\" name=\"seDteFA\" size=\"32\" value=\"{2}\" /></p>",
 				Melleto.Core.SiteDat.GetLan("FormatsDT"),
 				Melleto.Core.SiteDat.GetLan("MarksColon"),
-				Melleto.Core.SiteFun.HtmlEncode(buItem0.FormatsDT))
+				Melleto.Core.SiteFun.HtmlEncode(buCurrent.FormatsDT))
 			);
 			//出错及按钮
 			Response.Write("<p class=\"err\" id=\"mtError\"></p>");

@@ -16,19 +16,19 @@ namespace Melleto.Web.Adm
         public void OutWrite()
         {
             CheckAuthor();
-            string strExent;
+            string strName;
 
             switch (Request.QueryString["exe"])
             {
                 case "ET":
-                    // Theme and language changes need grade 2 or higher; lower grades return
+                    // Theme and language changes need Manager; lower grades return
                     // silently with no output.
-                    if (Author.Grade >= 2)
+                    if (Author.Grade >= AdmEumGrad.Manager)
                     {
-                        strExent = SiteFun.ParseStr(Request.QueryString["var"]);
-                        if (string.IsNullOrEmpty(strExent))
-                            strExent = "Default";
-                        new SchemeData().UpdateThemes(strExent);
+                        strName = SiteFun.ParseStr(Request.QueryString["var"]);
+                        if (string.IsNullOrEmpty(strName))
+                            strName = "Default";
+                        new SchemeData().UpdateThemes(strName);
                         // Clearing the cached scheme makes the next request reload settings;
                         // DelTen also drops cached templates so the new theme is used.
                         SiteLoad.Scheme = null;
@@ -37,16 +37,16 @@ namespace Melleto.Web.Adm
                     }
                     return;
                 case "EL":
-                    if (Author.Grade >= 2)
+                    if (Author.Grade >= AdmEumGrad.Manager)
                         {
-                        strExent = SiteFun.ParseStr(Request.QueryString["var"]);
-                        if (string.IsNullOrEmpty(strExent))
-                            strExent = "zh-CN";
-                        new SchemeData().UpdateLocale(strExent);
+                        strName = SiteFun.ParseStr(Request.QueryString["var"]);
+                        if (string.IsNullOrEmpty(strName))
+                            strName = "zh-CN";
+                        new SchemeData().UpdateLocale(strName);
                         SiteLoad.Scheme = null;
                         // The language name is set directly, so the new locale applies without
                         // waiting for a reload.
-                        SiteDat.LanName = strExent;
+                        SiteDat.LanName = strName;
                         return;
                     }
                     return;
@@ -82,8 +82,8 @@ namespace Melleto.Web.Adm
             string[] strFile = Directory.GetFiles(HttpContext.Current.Server.MapPath(SiteDat.Relurl + "Locale"), "*.xml", SearchOption.TopDirectoryOnly);
             foreach (string sf in strFile)
             {
-                string szLang = Path.GetFileNameWithoutExtension(sf), szImgs = szLang;
-                string szImg = string.Format(@"{0}Locale/{1}.png", SiteDat.Relurl, szImgs);
+                string szLang = Path.GetFileNameWithoutExtension(sf);
+                string szImg = string.Format(@"{0}Locale/{1}.png", SiteDat.Relurl, szLang);
                 if (File.Exists(HttpContext.Current.Server.MapPath(szImg)))
                 {
                     Response.Write(string.Format(@"<a id=""a{2}"" href=""javascript:$.Run(7,2,'{2}');"" title=""{0}{1}{2}""", SiteDat.GetLan("AdmSetCurLocale"), SiteDat.GetLan("MarksColon"), szLang));

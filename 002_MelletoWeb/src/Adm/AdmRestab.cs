@@ -18,8 +18,8 @@ namespace Melleto.Web.Adm
             if (Author.ID != 0)
             {
                 Response.Write("<ul>");
-                RecordData rdColAuths = new RecordData();
-                ResumeList oRestLst = rdColAuths.SelectRestore(Author.ID);
+                RecordData oRecordData = new RecordData();
+                ResumeList oRestLst = oRecordData.SelectRestore(Author.ID);
 
                 foreach (ResumeItem i in oRestLst)
                 {

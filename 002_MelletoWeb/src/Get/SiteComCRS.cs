@@ -22,11 +22,11 @@ namespace Melleto.Web.Get
             //===============
             //写入响应
             //===============
-            String neLine = Environment.NewLine;
+            String strNewLine = Environment.NewLine;
             cfg_Response.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" ?>");
-            cfg_Response.Write(neLine);
+            cfg_Response.Write(strNewLine);
             cfg_Response.Write("<rss version=\"2.0\" xmlns:content=\"http://purl.org/rss/1.0/modules/content/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\">");
-            cfg_Response.Write(neLine);
+            cfg_Response.Write(strNewLine);
             cfg_Response.Write("<channel>");
 
             //站点名称、网站名称、空间名称
@@ -34,20 +34,20 @@ namespace Melleto.Web.Get
             strSit[0] = SiteFun.FilterXml(ssite.Caption);
             strSit[1] = SiteDat.Neturl + "Comment/Index.aspx";
 
-            RemarkList tscComms = new RemarkList();
+            RemarkList oRemarkList = new RemarkList();
             String parentLocale = String.Empty;
             String titlevar = SiteDat.GetLan("Comments");
             String symbolvar = SiteDat.GetLan("MarksColon");
 
             if (String.IsNullOrEmpty(strArt))
             {
-                tscComms = new RemarkData().FeedrssComment(ssite.FeedrssPG);
+                oRemarkList = new RemarkData().FeedrssComment(ssite.FeedrssPG);
                 cfg_Response.Write(String.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Client/Banner.gif</url><link>{6}</link></image>",
                     strSit[0], strSit[1], SiteFun.FilterXml(ssite.Contact),
                     ssite.Publish.ToUniversalTime().ToString("r"), SiteFun.FilterXml(ssite.Explain),
                     SiteFun.FilterXml(ssite.Caption), SiteDat.Neturl, SiteFun.FilterXml(ssite.Locale)));
 
-                foreach (RemarkItem i in tscComms)
+                foreach (RemarkItem i in oRemarkList)
                 {
                     parentLocale = !String.IsNullOrEmpty(i.Parent.Locale) ? SiteFun.HtmlEncode(i.Parent.Locale) : i.Parent.ID.ToString();
                     cfg_Response.Write(String.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title>{2}</title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAnchor_{6}</guid><description><![CDATA[{5}]]></description></item>",
@@ -62,11 +62,11 @@ namespace Melleto.Web.Get
             }
             else
             {
-                RemarkData rdColArticle = new RemarkData();
-                int iclArc = SiteFun.ParseInt(strArt);
-                tscComms = (iclArc == 0) ? rdColArticle.FeedrssComment(strArt) : rdColArticle.FeedrssComment(iclArc);
+                RemarkData oRemarkData = new RemarkData();
+                int intArtID = SiteFun.ParseInt(strArt);
+                oRemarkList = (intArtID == 0) ? oRemarkData.FeedrssComment(strArt) : oRemarkData.FeedrssComment(intArtID);
 
-                if (tscComms.Parent.ID == 0)
+                if (oRemarkList.Parent.ID == 0)
                 {
                     strSit[0] = SiteFun.FilterXml(ssite.Caption) + " - " + SiteDat.GetLan("NoArticle");
                     strSit[1] = SiteDat.Neturl;
@@ -78,20 +78,20 @@ namespace Melleto.Web.Get
                 else
                 {
 
-                    parentLocale = (!String.IsNullOrEmpty(tscComms.Parent.Locale)) ? SiteFun.FilterXml(tscComms.Parent.Locale) : tscComms.Parent.ID.ToString();
-                    strSit[0] = SiteFun.FilterXml(ssite.Caption) + " - " + SiteFun.FilterXml(tscComms.Parent.Problem);
+                    parentLocale = (!String.IsNullOrEmpty(oRemarkList.Parent.Locale)) ? SiteFun.FilterXml(oRemarkList.Parent.Locale) : oRemarkList.Parent.ID.ToString();
+                    strSit[0] = SiteFun.FilterXml(ssite.Caption) + " - " + SiteFun.FilterXml(oRemarkList.Parent.Problem);
                     strSit[1] = SiteDat.Neturl + "Article/" + parentLocale + ".aspx";
                     cfg_Response.Write(String.Format("<title>{0}</title><link>{1}</link><language>{7}</language><webMaster>{2}</webMaster><pubDate>{3}</pubDate><copyright>Copyright 2007. All rights reserved.</copyright><generator>{4}</generator><image><title>{5}</title><url>{6}Images/banner.gif</url><link>{6}</link></image>",
-                        strSit[0], strSit[1], SiteFun.FilterXml(tscComms.Parent.Author.UserMail),
+                        strSit[0], strSit[1], SiteFun.FilterXml(oRemarkList.Parent.Author.UserMail),
                         ssite.Publish.ToUniversalTime().ToString("r"), SiteFun.FilterXml(ssite.Explain),
                         SiteFun.FilterXml(ssite.Caption), SiteDat.Neturl, SiteFun.FilterXml(ssite.Locale)));
 
-                    foreach (RemarkItem i in tscComms)
+                    foreach (RemarkItem i in oRemarkList)
                     {
                         cfg_Response.Write(String.Format("<item><link>{0}Article/{1}.aspx#CommentAnchor_{6}</link><title>{2}</title><author>{3}</author><pubDate>{4}</pubDate><guid>{0}Article/{1}.aspx#CommentAnchor_{6}</guid><description><![CDATA[{5}]]></description></item>",
                             SiteDat.Neturl,
                             parentLocale,
-                            titlevar + symbolvar + SiteFun.HtmlEncode(tscComms.Parent.Problem),
+                            titlevar + symbolvar + SiteFun.HtmlEncode(oRemarkList.Parent.Problem),
                             SiteFun.FilterXml(i.UserName),
                             i.Publish.ToUniversalTime().ToString("r"),
                             FunUBB.Parse(SiteFun.HtmlEncodeFull(i.Content)),
@@ -102,7 +102,7 @@ namespace Melleto.Web.Get
 
 
             cfg_Response.Write("</channel>");
-            cfg_Response.Write(neLine);
+            cfg_Response.Write(strNewLine);
             cfg_Response.Write("</rss>");
         }
 

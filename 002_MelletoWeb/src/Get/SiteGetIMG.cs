@@ -42,50 +42,50 @@ namespace Melleto.Web.Get
                     System.IO.Directory.CreateDirectory(rootPath);
 
                 string filename = string.Empty;
-                AttachItem itemAttac;
-                HttpWebRequest _httpWebRequst;
+                AttachItem itemAttach;
+                HttpWebRequest _httpWebRequest;
                 HttpWebResponse _httpWebResponse;
                 System.IO.Stream _httpStream;
                 System.IO.FileStream _fs;
                 int idx = 1;
                 Uri itemUri;
                 AttachList atts = new AttachList();
-                ArrayList tcoms = new ArrayList();
+                ArrayList seenUrls = new ArrayList();
                 foreach (Match match in matches)
                 {
                     itemUri = new Uri(match.Groups[1].Value);
 
-                    if (!tcoms.Contains(itemUri.AbsoluteUri))
+                    if (!seenUrls.Contains(itemUri.AbsoluteUri))
                     {
-                        tcoms.Add(itemUri.AbsoluteUri);
-                        itemAttac = new AttachItem();
-                        itemAttac.Author = SiteLoad.GetAdmin();
-                        itemAttac.Address = itemAttac.Author.Address;
+                        seenUrls.Add(itemUri.AbsoluteUri);
+                        itemAttach = new AttachItem();
+                        itemAttach.Author = SiteLoad.GetAdmin();
+                        itemAttach.Address = itemAttach.Author.Address;
                         //判断不是当前站点的附件
 
                         if (itemUri.Host != new Uri(SiteDat.Neturl).Host)
                         {
-                            itemAttac.Prefix = SiteFun.RandomStr((byte)6);
-                            itemAttac.Suffix = (itemUri.AbsoluteUri.Substring(itemUri.AbsoluteUri.LastIndexOf('.') + 1));
-                            itemAttac.Publish = DateTime.Now;
-                            itemAttac.Filename = itemAttac.Publish.ToString("HHmmss") + "_" + idx;
-                            filename = itemAttac.Prefix + "_" + itemAttac.Filename + "." + itemAttac.Suffix;
+                            itemAttach.Prefix = SiteFun.RandomStr(6);
+                            itemAttach.Suffix = (itemUri.AbsoluteUri.Substring(itemUri.AbsoluteUri.LastIndexOf('.') + 1));
+                            itemAttach.Publish = DateTime.Now;
+                            itemAttach.Filename = itemAttach.Publish.ToString("HHmmss") + "_" + idx;
+                            filename = itemAttach.Prefix + "_" + itemAttach.Filename + "." + itemAttach.Suffix;
 
                             try
                             {
-                                itemAttac.ID = Guid.NewGuid().ToString();
-                                _httpWebRequst = (HttpWebRequest)WebRequest.Create(itemUri);
-                                _httpWebResponse = (HttpWebResponse)_httpWebRequst.GetResponse();
+                                itemAttach.ID = Guid.NewGuid().ToString();
+                                _httpWebRequest = (HttpWebRequest)WebRequest.Create(itemUri);
+                                _httpWebResponse = (HttpWebResponse)_httpWebRequest.GetResponse();
                                 _httpStream = _httpWebResponse.GetResponseStream();
-                                itemAttac.Filesize = (int)_httpWebResponse.ContentLength;
+                                itemAttach.Filesize = (int)_httpWebResponse.ContentLength;
                                 //判断附件大小: an unknown length (-1) is not under the limit
-                                if (itemAttac.Filesize > 0 && itemAttac.Filesize <= ssite.LimFile)
+                                if (itemAttach.Filesize > 0 && itemAttach.Filesize <= ssite.LimFile)
                                 {
-                                    itemAttac.Mimetype = _httpWebResponse.ContentType;
+                                    itemAttach.Mimetype = _httpWebResponse.ContentType;
 
                                     _fs = new System.IO.FileStream(System.IO.Path.Combine(rootPath, filename), System.IO.FileMode.Create, System.IO.FileAccess.Write);
                                     new FunATT().Save(_httpStream, _fs);
-                                    atts.Add(itemAttac);
+                                    atts.Add(itemAttach);
                                     _OutResult = _OutResult.Replace(itemUri.AbsoluteUri, SiteDat.Neturl + currMonthDir + "/" + filename);
                                 }
                                 _httpStream.Close();
@@ -99,8 +99,8 @@ namespace Melleto.Web.Get
                 }
 
                 //进入数据库
-                AttachData adatz = new AttachData();
-                adatz.InsertAttach(atts);
+                AttachData oAttachData = new AttachData();
+                oAttachData.InsertAttach(atts);
             }
         }
 

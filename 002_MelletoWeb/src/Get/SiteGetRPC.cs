@@ -32,10 +32,9 @@ namespace Melleto.Web.Get
             {
                 SiteSax objSax = new SiteSax(oStm);
                 AuthorItem objUser = new AuthorItem();
-                string pro = objSax.GetStrValue("/methodCall/methodName");
-                var s = pro;
+                string strMethod = objSax.GetStrValue("/methodCall/methodName");
 
-                if (s == "blogger.getUsersBlogs" || s == "metaWeblog.getUsersBlogs")
+                if (strMethod == "blogger.getUsersBlogs" || strMethod == "metaWeblog.getUsersBlogs")
                 {
                     objUser.UserName = objSax.GetStrValue("/methodCall/params/param[2]/value/string");
                     objUser.PassWord = objSax.GetStrValue("/methodCall/params/param[3]/value/string");
@@ -49,7 +48,7 @@ namespace Melleto.Web.Get
                         objResponse.Write(GetSetup());
                     }
                 }
-                else if (s == "mt.getCategoryList" || s == "metaWeblog.getCategories")
+                else if (strMethod == "mt.getCategoryList" || strMethod == "metaWeblog.getCategories")
                 {
                     objUser.UserName = objSax.GetStrValue("/methodCall/params/param[2]/value/string");
                     objUser.PassWord = objSax.GetStrValue("/methodCall/params/param[3]/value/string");
@@ -63,7 +62,7 @@ namespace Melleto.Web.Get
                         objResponse.Write(GetFolder());
                     }
                 }
-                else if (s == "metaWeblog.getRecentPosts")
+                else if (strMethod == "metaWeblog.getRecentPosts")
                 {
                     var intGetNums = objSax.GetIntValue("/methodCall/params/param[4]/value/int");
                     // A count of 0 is rejected before the credentials are checked, so a missing
@@ -87,7 +86,7 @@ namespace Melleto.Web.Get
                         }
                     }
                 }
-                else if (s == "mt.setPostCategories")
+                else if (strMethod == "mt.setPostCategories")
                 {
                     // The post id may come as a plain string or inside a struct member named
                     // PostID. A result of 0 from the first path makes the second path get tried,
@@ -120,7 +119,7 @@ namespace Melleto.Web.Get
                         }
                     }
                 }
-                else if (s == "metaWeblog.newMediaObject")
+                else if (strMethod == "metaWeblog.newMediaObject")
                 {
                     objUser.UserName = objSax.GetStrValue("/methodCall/params/param[2]/value/string");
                     objUser.PassWord = objSax.GetStrValue("/methodCall/params/param[3]/value/string");
@@ -142,7 +141,7 @@ namespace Melleto.Web.Get
                         objResponse.Write(PostAttach(objAttach, stmAttach));
                     }
                 }
-                else if (s == "metaWeblog.newPost")
+                else if (strMethod == "metaWeblog.newPost")
                 {
                     objUser.UserName = objSax.GetStrValue("/methodCall/params/param[2]/value/string");
                     objUser.PassWord = objSax.GetStrValue("/methodCall/params/param[3]/value/string");
@@ -176,7 +175,7 @@ namespace Melleto.Web.Get
                         }
                     }
                 }
-                else if (s == "metaWeblog.editPost")
+                else if (strMethod == "metaWeblog.editPost")
                 {
                     var intArticle = objSax.GetIntValue("/methodCall/params/param[1]/value/string");
                     if (intArticle == 0)
@@ -219,7 +218,7 @@ namespace Melleto.Web.Get
                         }
                     }
                 }
-                else if (s == "metaWeblog.getPost")
+                else if (strMethod == "metaWeblog.getPost")
                 {
                     var intArticle = objSax.GetIntValue("/methodCall/params/param[1]/value/string");
                     if (intArticle == 0)
@@ -246,7 +245,7 @@ namespace Melleto.Web.Get
                         }
                     }
                 }
-                else if (s == "blogger.deletePost" || s == "metaWeblog.deletePost")
+                else if (strMethod == "blogger.deletePost" || strMethod == "metaWeblog.deletePost")
                 {
                     // The delete calls carry one extra leading parameter, so here the post id is
                     // param 2 and the user name and password are params 3 and 4, one place later
@@ -291,8 +290,7 @@ namespace Melleto.Web.Get
             // hash. An author with ID 0 back means no match, and every caller treats that as a
             // failed login.
             objUser.PassWord = SiteFun.SHAEncode(objUser.PassWord);
-            objUser = new AuthorData().SelectAuthor(objUser.UserName, objUser.PassWord);
-            return objUser;
+            return new AuthorData().SelectAuthor(objUser.UserName, objUser.PassWord);
         }
 
         private string GetSetup()
@@ -565,8 +563,7 @@ namespace Melleto.Web.Get
             // Builds the compact XML-RPC form yyyyMMddTHH:mm:ss with no time zone. Month, day and
             // time parts are padded to two digits, so 9:05:03 on the 7th of month 3 gives
             // ...0307T09:05:03. The year is not padded.
-            var strISO = dteVal.Year + dteVal.Month.ToString().PadLeft(2, '0') + dteVal.Day.ToString().PadLeft(2, '0') + "T" + dteVal.Hour.ToString().PadLeft(2, '0') + ":" + dteVal.Minute.ToString().PadLeft(2, '0') + ":" + dteVal.Second.ToString().PadLeft(2, '0');
-            return strISO;
+            return dteVal.Year + dteVal.Month.ToString().PadLeft(2, '0') + dteVal.Day.ToString().PadLeft(2, '0') + "T" + dteVal.Hour.ToString().PadLeft(2, '0') + ":" + dteVal.Minute.ToString().PadLeft(2, '0') + ":" + dteVal.Second.ToString().PadLeft(2, '0');
         }
 
         private string ShowError(int intErr, string strErr)

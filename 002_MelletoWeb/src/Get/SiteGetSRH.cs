@@ -40,21 +40,21 @@ namespace Melleto.Web.Get
                 objParam.Dtewith = SiteFun.ParseBol( objForm["esDtewith"] );//天前或之前
                 objParam.Fulltxt = SiteFun.ParseBol( objForm["esFulltxt"] );//全文检索（标题，电写）
                 objParam.Publish = DateTime.Now;//现在的时间
-                string logStr = string.Empty;
+                string strLogic = string.Empty;
                 if ( Regex.IsMatch( objParam.Keyword, "( AND )" ) && !Regex.IsMatch( objParam.Keyword, "( OR )" ) )
                 {
-                    logStr = " AND ";
+                    strLogic = " AND ";
                     objParam.Keyword = Regex.Replace( objParam.Keyword, "( AND )", "+", RegexOptions.IgnoreCase );
                 }
                 else
                 {
-                    logStr = " OR ";
+                    strLogic = " OR ";
                     objParam.Keyword = Regex.Replace( objParam.Keyword, "( OR )", "+", RegexOptions.IgnoreCase );
                 }
                 objParam.Keyword = objParam.Keyword.Replace( "*", "%" ).Replace( "'", "" );
                 StringBuilder strbuBuffer = new StringBuilder();//逻辑字符
                 string strBasic = string.Empty;
-                string oprator = string.Empty;
+                string strOperator = string.Empty;
                 foreach ( string s in objParam.Keyword.Split( '+' ) )
                 {
                     if ( !string.IsNullOrEmpty( s ) && SiteFun.CheckFind( s ) )
@@ -62,13 +62,13 @@ namespace Melleto.Web.Get
                         strBasic = s.Trim();
                         if ( objParam.Fulltxt == true )
                         {
-                            strbuBuffer.AppendFormat( "{0}(Caption LIKE '%{1}%' OR (Acccode ='' AND Grabble LIKE '%{1}%'))", oprator, strBasic );
+                            strbuBuffer.AppendFormat( "{0}(Caption LIKE '%{1}%' OR (Acccode ='' AND Grabble LIKE '%{1}%'))", strOperator, strBasic );
                         }
                         else
                         {
-                            strbuBuffer.AppendFormat( "{0}Caption LIKE '%{1}%'", oprator, strBasic );
+                            strbuBuffer.AppendFormat( "{0}Caption LIKE '%{1}%'", strOperator, strBasic );
                         }
-                        oprator = logStr;
+                        strOperator = strLogic;
                     }
                 }
                 if ( !string.IsNullOrEmpty( strbuBuffer.ToString() ) )
@@ -87,14 +87,14 @@ namespace Melleto.Web.Get
                 strbuBuffer.Remove( 0, strbuBuffer.Length );
                 if ( objParam.Folders != "0" )
                 {
-                    oprator = string.Empty;
+                    strOperator = string.Empty;
                     foreach ( string varItem in objParam.Folders.Split( ',' ) )
                     {
                         if ( SiteFun.ParseInt( varItem ) != 0 )
                         {
-                            strbuBuffer.Append( oprator );
+                            strbuBuffer.Append( strOperator );
                             strbuBuffer.AppendFormat( "Parent={0}", SiteFun.ParseInt( varItem ) );
-                            oprator = " OR ";
+                            strOperator = " OR ";
                         }
                     }
                 }

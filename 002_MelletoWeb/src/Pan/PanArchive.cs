@@ -36,7 +36,6 @@ namespace Melleto.Web.Pan
             object cObj;//Cache Object
             foreach (DictionaryEntry de in dList)
             {
-                cObj = null;
                 ymlocale = SiteFun.ParseDte(de.Key.ToString()).ToString("yyyy-MM");
                 cObj = archivelist[ymlocale];
                 if (cObj != null)
@@ -72,18 +71,17 @@ namespace Melleto.Web.Pan
             ////改变页码当小于或等于0时。
             intArchiveIdx = (intArchiveIdx <= 0) ? 1 : intArchiveIdx;
 
-            RecordList recl = new RecordList();
+            RecordList oRecordList = new RecordList();
 
-            string nowArchive = strArchiveVar;
-            string[] nowarayStr = nowArchive.Split('-');
-            int nowaraylen = nowarayStr.Length;
+            string[] aArchiveParts = strArchiveVar.Split('-');
+            int intParts = aArchiveParts.Length;
 
             int intArchiveYear = 0, intArchiveMonth = 0, intArchiveDay = 0;
-            if (nowaraylen > 2)
+            if (intParts > 2)
             {
-                intArchiveYear = SiteFun.ParseInt(nowarayStr[0]);
-                intArchiveMonth = SiteFun.ParseInt(nowarayStr[1]);
-                intArchiveDay = SiteFun.ParseInt(nowarayStr[2]);
+                intArchiveYear = SiteFun.ParseInt(aArchiveParts[0]);
+                intArchiveMonth = SiteFun.ParseInt(aArchiveParts[1]);
+                intArchiveDay = SiteFun.ParseInt(aArchiveParts[2]);
 
                 intArchiveMonth = (intArchiveMonth > 12) ? 12 : intArchiveMonth;
                 intArchiveDay = (intArchiveDay > 31) ? 31 : intArchiveDay;
@@ -91,28 +89,28 @@ namespace Melleto.Web.Pan
 
                 //重载
                 strArchiveVar = String.Format("{0}-{1}-{2}", intArchiveYear, intArchiveMonth.ToString("00"), intArchiveDay.ToString("00"));
-                recl = new RecordData().PublicArticle(intArchiveYear, intArchiveMonth, intArchiveDay, intArchiveIdx, oSiteSet.ArticlePG);
+                oRecordList = new RecordData().PublicArticle(intArchiveYear, intArchiveMonth, intArchiveDay, intArchiveIdx, oSiteSet.ArticlePG);
             }
-            else if (nowaraylen > 1)
+            else if (intParts > 1)
             {
-                intArchiveYear = SiteFun.ParseInt(nowarayStr[0]);
-                intArchiveMonth = SiteFun.ParseInt(nowarayStr[1]);
+                intArchiveYear = SiteFun.ParseInt(aArchiveParts[0]);
+                intArchiveMonth = SiteFun.ParseInt(aArchiveParts[1]);
 
                 intArchiveMonth = (intArchiveMonth > 12) ? 12 : intArchiveMonth;
                 intArchiveYear = intArchiveYear <= DateTime.Now.Year ? intArchiveYear : DateTime.Now.Year;
 
                 //重载
                 strArchiveVar = String.Format("{0}-{1}", intArchiveYear, intArchiveMonth.ToString("00"));
-                recl = new RecordData().PublicArticle(intArchiveYear, intArchiveMonth, intArchiveIdx, oSiteSet.ArticlePG);
+                oRecordList = new RecordData().PublicArticle(intArchiveYear, intArchiveMonth, intArchiveIdx, oSiteSet.ArticlePG);
             }
             else
             {
-                intArchiveYear = SiteFun.ParseInt(nowarayStr[0]);
+                intArchiveYear = SiteFun.ParseInt(aArchiveParts[0]);
 
                 intArchiveYear = intArchiveYear <= DateTime.Now.Year ? intArchiveYear : DateTime.Now.Year;
 
                 strArchiveVar = String.Format("{0}", intArchiveYear);
-                recl = new RecordData().PublicArticle(intArchiveYear, intArchiveIdx, oSiteSet.ArticlePG);
+                oRecordList = new RecordData().PublicArticle(intArchiveYear, intArchiveIdx, oSiteSet.ArticlePG);
             }
 
             oSiteTen.SetLabel("CalendarPan", SitePans.CalendarPanel(intArchiveYear, intArchiveMonth, intArchiveDay));
@@ -120,12 +118,12 @@ namespace Melleto.Web.Pan
             oSiteTen.SetLabel("SiteTitle", String.Format("{0}{1}{2} - {3}",
                 SiteDat.GetLan("Archive"), SiteDat.GetLan("MarksColon"), strArchiveVar, SiteFun.HtmlEncode(oSiteSet.Caption)));
             oSiteTen.SetLabel("ArticleList.Archive", strArchiveVar);
-            oSiteTen.SetElect("NoArticleList", recl.Count == 0);
-            oSiteTen.SetBlock("ArticleList", recl.Count);
+            oSiteTen.SetElect("NoArticleList", oRecordList.Count == 0);
+            oSiteTen.SetBlock("ArticleList", oRecordList.Count);
 
             int i = 0;
-            String strTscUrl, strTscEval = String.Empty, strTscLabs = String.Empty, pTscLocale, pTscParentLocale, tscTitleCls = String.Empty;
-            foreach (RecordItem tscItem in recl)
+            String strComma, strTscEval = String.Empty, strTscLabs = String.Empty, pTscLocale, pTscParentLocale, tscTitleCls = String.Empty;
+            foreach (RecordItem tscItem in oRecordList)
             {
                 pTscLocale = String.IsNullOrEmpty(tscItem.Locale) ? tscItem.ID.ToString() : tscItem.Locale;
                 pTscParentLocale = String.IsNullOrEmpty(tscItem.Parent.Locale) ? tscItem.Parent.ID.ToString() : tscItem.Parent.Locale;
@@ -138,15 +136,15 @@ namespace Melleto.Web.Pan
                 {
                     strTscEval = String.IsNullOrEmpty(tscItem.Extract) ? tscItem.Details : tscItem.Extract;
                 }
-                strTscUrl = String.Empty;
-                StringBuilder tscAplTmb = new StringBuilder();
+                strComma = String.Empty;
+                StringBuilder sbdLabels = new StringBuilder();
                 foreach (TicketItem taTag in tscItem.Ticket)
                 {
-                    tscAplTmb.AppendFormat("{0}<a href=\"{1}Labels/{2}/Index.aspx\">{3}</a>", strTscUrl,
+                    sbdLabels.AppendFormat("{0}<a href=\"{1}Labels/{2}/Index.aspx\">{3}</a>", strComma,
                         SiteDat.Relurl, SiteFun.UrlEncode(taTag.Caption), SiteFun.HtmlEncode(taTag.Caption));
-                    strTscUrl = SiteDat.GetLan("MarksComma");
+                    strComma = SiteDat.GetLan("MarksComma");
                 }
-                strTscLabs = tscAplTmb.ToString();
+                strTscLabs = sbdLabels.ToString();
 
                 //置顶)|推荐)|两者都无
                 tscTitleCls = tscItem.Pinned ? " Pinned" : String.Empty;
@@ -172,7 +170,7 @@ namespace Melleto.Web.Pan
                 i++;
             }
 
-            oSiteTen.SetLabel("MultiPan", FunMPG.Make(recl.Number, oSiteSet.ArticlePG, intArchiveIdx, "Archive/" + strArchiveVar + "/Idx_{0}.aspx"));
+            oSiteTen.SetLabel("MultiPan", FunMPG.Make(oRecordList.Number, oSiteSet.ArticlePG, intArchiveIdx, "Archive/" + strArchiveVar + "/Idx_{0}.aspx"));
             oSiteTen.RunParse("Archive.htm");
         }
 

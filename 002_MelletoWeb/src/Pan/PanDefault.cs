@@ -17,7 +17,7 @@ namespace Melleto.Web.Pan {
 			intCurPage = intCurPage <= 0 ? 1 : intCurPage;
 
 			//标题标签（这个主要用在首页）
-			oSiteTen.SetLabel( "SiteTitle" , $"{SiteFun.HtmlEncode( oSiteSet.Caption )}" );
+			oSiteTen.SetLabel( "SiteTitle" , SiteFun.HtmlEncode( oSiteSet.Caption ) );
 
 			//初始化一个记录对象
 			RecordList oRecordList = new RecordData().SelectArticle( intCurPage , oSiteSet.ArticlePG );

@@ -70,23 +70,23 @@ namespace Melleto.Web.Pan {
             oSiteTen.SetElect("NoArticleList", (o_RecordList.Count == 0));
             oSiteTen.SetBlock("ArticleList", o_RecordList.Count);
 
-            Boolean bolAsJoin = false;
-            String strSiteVar;
+            Boolean bolReadMore = false;
+            String strContent;
+            String strComma;
             String strLabels;
-            String strLabelsh;
             String strLocaleId;
             String strLocaleFolderId;
-            String strGrade;
+            String strTitleClass;
             int intArticlesIdx = 0;
             foreach (RecordItem oRecordItem in o_RecordList) {
                 strLocaleId = String.IsNullOrEmpty(oRecordItem.Locale) ? oRecordItem.ID.ToString() : oRecordItem.Locale;
                 strLocaleFolderId = String.IsNullOrEmpty(oRecordItem.Parent.Locale) ? oRecordItem.Parent.ID.ToString() : oRecordItem.Parent.Locale;
 
-                strGrade = String.Empty;
-                strGrade += oRecordItem.Pinned ? " Pinned" : String.Empty;
-                strGrade += oRecordItem.Market ? " Recomm" : String.Empty;
+                strTitleClass = String.Empty;
+                strTitleClass += oRecordItem.Pinned ? " Pinned" : String.Empty;
+                strTitleClass += oRecordItem.Market ? " Recomm" : String.Empty;
 
-                oSiteTen.SetLabel(String.Format("ArticleList.TitleClass_{0}", intArticlesIdx), strGrade);
+                oSiteTen.SetLabel(String.Format("ArticleList.TitleClass_{0}", intArticlesIdx), strTitleClass);
                 oSiteTen.SetLabel(String.Format("ArticleList.Locale_{0}", intArticlesIdx), strLocaleId);
                 oSiteTen.SetLabel(String.Format("ArticleList.Caption_{0}", intArticlesIdx), SiteFun.HtmlEncode(oRecordItem.Problem));
 
@@ -94,38 +94,38 @@ namespace Melleto.Web.Pan {
                 // empty Extract falls back to the full Details with no "read more". With an access
                 // code, the body is replaced by a password form keyed by the record ID.
                 if (String.IsNullOrEmpty(oRecordItem.AccCode)) {
-                    bolAsJoin = true;
-                    strSiteVar = oRecordItem.Extract;
-                    if (String.IsNullOrEmpty(strSiteVar)) {
-                        strSiteVar = oRecordItem.Details;
-                        bolAsJoin = false;
+                    bolReadMore = true;
+                    strContent = oRecordItem.Extract;
+                    if (String.IsNullOrEmpty(strContent)) {
+                        strContent = oRecordItem.Details;
+                        bolReadMore = false;
                     }
                 } else {
-                    bolAsJoin = false;
-                    strSiteVar = String.Format("<div class=\"inPwdText\" id=\"PwdTxt_{0}\" style=\"display:none;\"></div><div class=\"inPwdForm\" id=\"PwdForm_{0}\"><h5>{1}</h5><p><input type=\"text\" size=\"23\" id=\"PwdVar_{0}\" />&nbsp;<input type=\"button\" onclick=\"EnatView({0})\" value=\"{2}\" /><span id=\"PwdErr_{0}\" class=\"inPwdErr\"></span></p></div>"
+                    bolReadMore = false;
+                    strContent = String.Format("<div class=\"inPwdText\" id=\"PwdTxt_{0}\" style=\"display:none;\"></div><div class=\"inPwdForm\" id=\"PwdForm_{0}\"><h5>{1}</h5><p><input type=\"text\" size=\"23\" id=\"PwdVar_{0}\" />&nbsp;<input type=\"button\" onclick=\"EnatView({0})\" value=\"{2}\" /><span id=\"PwdErr_{0}\" class=\"inPwdErr\"></span></p></div>"
                         , oRecordItem.ID
                         , SiteDat.GetLan("AccessCodeTip")
                         , SiteDat.GetLan("AccessCodeBtn")
                         );
                 }
 
-                // strLabels is empty before the first tag and holds the comma mark afterwards.
+                // strComma is empty before the first tag and holds the comma mark afterwards.
                 // This puts separators between links only, for example "a, b, c".
-                strLabelsh = String.Empty;
                 strLabels = String.Empty;
+                strComma = String.Empty;
                 foreach (TicketItem oSiteTicket in oRecordItem.Ticket) {
-                    strLabelsh = strLabelsh + String.Format("{0}<a href=\"{1}Labels/{2}/Index.aspx\">{3}</a>"
-                        , strLabels
+                    strLabels = strLabels + String.Format("{0}<a href=\"{1}Labels/{2}/Index.aspx\">{3}</a>"
+                        , strComma
                         , SiteDat.Relurl
                         , SiteFun.UrlEncode(oSiteTicket.Caption)
                         , SiteFun.HtmlEncode(oSiteTicket.Caption));
-                    strLabels = SiteDat.GetLan("MarksComma");
+                    strComma = SiteDat.GetLan("MarksComma");
                 }
 
-                oSiteTen.SetElect(String.Format("ArticleList.ReadMore_{0}", intArticlesIdx), bolAsJoin);
+                oSiteTen.SetElect(String.Format("ArticleList.ReadMore_{0}", intArticlesIdx), bolReadMore);
                 oSiteTen.SetElect(String.Format("ArticleList.HaveLabs_{0}", intArticlesIdx), (oRecordItem.Ticket.Count != 0));
 
-                oSiteTen.SetLabel(String.Format("ArticleList.Content_{0}", intArticlesIdx), strSiteVar);
+                oSiteTen.SetLabel(String.Format("ArticleList.Content_{0}", intArticlesIdx), strContent);
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_{0}", intArticlesIdx), oRecordItem.Publish.ToString(SiteLoad.Scheme.FormatsDT));
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Year_{0}", intArticlesIdx), oRecordItem.Publish.Year.ToString());
                 oSiteTen.SetLabel(String.Format("ArticleList.Publish_Month_{0}", intArticlesIdx), oRecordItem.Publish.Month.ToString().PadLeft(2, '0'));
@@ -136,7 +136,7 @@ namespace Melleto.Web.Pan {
                 oSiteTen.SetLabel(String.Format("ArticleList.Author_{0}", intArticlesIdx), oRecordItem.Author.UserName);
                 oSiteTen.SetLabel(String.Format("ArticleList.Parent_{0}", intArticlesIdx), SiteFun.HtmlEncode(oRecordItem.Parent.Caption));
                 oSiteTen.SetLabel(String.Format("ArticleList.ParentLocale_{0}", intArticlesIdx), strLocaleFolderId);
-                oSiteTen.SetLabel(String.Format("ArticleList.Labels_{0}", intArticlesIdx), strLabelsh);
+                oSiteTen.SetLabel(String.Format("ArticleList.Labels_{0}", intArticlesIdx), strLabels);
                 intArticlesIdx += 1;
             }
 

@@ -41,7 +41,7 @@ namespace Melleto.Web.Pan
             if (intSearchVar == 0)
             {
                 this.oSiteTen.SetLabel("ArticleList.Search", string.Empty);
-                this.oSiteTen.SetLabel("ArticleList.Showerr", SiteDat.GetLan("NoKeyWord").ToString());
+                this.oSiteTen.SetLabel("ArticleList.Showerr", SiteDat.GetLan("NoKeyWord"));
                 this.oSiteTen.SetElect("NoArticleList", true);
             }
             else

@@ -65,7 +65,7 @@ namespace Melleto.Web.Set
                 }
                 else
                 {
-                    string strMonth = "Attach/month_", strFolder = string.Empty, strFull = string.Empty; ;
+                    string strMonth = "Attach/month_", strFolder = string.Empty, strFull = string.Empty;
                     // Files go into one folder per month, e.g. a March 2024 upload goes to
                     // Attach/month_2403.
                     strFolder = strMonth + DateTime.Now.ToString("yyMM");
