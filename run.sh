@@ -3,7 +3,7 @@
 #   run.sh deps                  install what building, serving and testing need (Debian packages)
 #   run.sh build                 build the three parts and the tests
 #   run.sh test                  build, then run the tests (they start their own site)
-#   run.sh start [port] [site]   serve the site root (default 002_MelletoWeb) on 127.0.0.1:port (8080)
+#   run.sh start [port] [site]   serve the site root (default Melleto.Web) on 127.0.0.1:port (8080)
 #   run.sh stop [port]           stop what start started on that port
 set -euo pipefail
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
@@ -81,7 +81,7 @@ PY
 }
 
 start() {
-	local port="${1:-8080}" site="${2:-$ROOT/002_MelletoWeb}"
+	local port="${1:-8080}" site="${2:-$ROOT/Melleto.Web}"
 	site="$(cd "$site" && pwd)"
 	local run="$ROOT/.run/$port" fport=$((port + 1000))
 	[ -f "$site/bin/Melleto.Web.dll" ] || build

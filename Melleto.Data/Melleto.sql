@@ -1,5 +1,5 @@
 -- Melleto database: the schema the data layer reads and writes, and the rows it needs at first
--- start. The start creates 002_MelletoWeb/App_Data/Melleto.db from this file when it is missing.
+-- start. The start creates Melleto.Web/App_Data/Melleto.db from this file when it is missing.
 -- Dates are text 'yyyy-MM-dd HH:mm:ss' in local time; booleans are 0/1.
 PRAGMA encoding = 'UTF-8';
 

@@ -28,7 +28,7 @@ namespace Melleto.Tests
             Root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(Root, "run.sh"))) Root = Path.GetDirectoryName(Root);
             Site = Path.Combine(Path.GetTempPath(), "melleto-site-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(Root, "002_MelletoWeb"), Site);
+            Copy(Path.Combine(Root, "Melleto.Web"), Site);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
