@@ -13,7 +13,7 @@ namespace Melleto.Core
             HttpException oError = sError as HttpException;
             HttpResponse oResponse = HttpContext.Current.Response;
             string fileName;
-            // The code is read from the outer exception before line 259 unwraps it, because the
+            // The code is read from the outer exception before GetBaseException below unwraps it, because the
             // base exception may no longer be the HttpException.
             if (oError != null && oError.GetHttpCode() == 404) {
                 fileName = Path.Combine(Path.Combine(SiteDat.Router, "Themes"), "Error404.htm");
@@ -28,13 +28,13 @@ namespace Melleto.Core
             }
             sError = sError.GetBaseException();
             // Logs go into one folder per month (yyMM) holding one file per day (yyyyMMdd).
-            string newfile = Path.Combine(Path.Combine(SiteDat.Router, "Errors"), "month_" + DateTime.Now.ToString("yyMM"));
-            if (!Directory.Exists(newfile))
-                Directory.CreateDirectory(newfile);
-            string fileurl = String.Format("Err_{0}.txt", DateTime.Now.ToString("yyyyMMdd"));
-            string filename = Path.Combine(newfile, fileurl);
+            string logDir = Path.Combine(Path.Combine(SiteDat.Router, "Errors"), "month_" + DateTime.Now.ToString("yyMM"));
+            if (!Directory.Exists(logDir))
+                Directory.CreateDirectory(logDir);
+            string logName = String.Format("Err_{0}.txt", DateTime.Now.ToString("yyyyMMdd"));
+            string logFile = Path.Combine(logDir, logName);
             // Shared, so an error logged by another request at the same time does not block this one.
-            StreamWriter objWriter = new StreamWriter(new FileStream(filename, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
+            StreamWriter objWriter = new StreamWriter(new FileStream(logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
             // Each entry starts with a blank line and the time, then records the URL, client
             // address, user agent, message and stack trace.
             objWriter.WriteLine("\r\n========== {0} ==========", DateTime.Now.ToString("HH:mm:ss"));

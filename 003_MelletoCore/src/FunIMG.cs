@@ -51,21 +51,17 @@ namespace Melleto.Core
         /// example, 40 and 30 give 186, which is capped to 156, while 150 and 120 give 0.
         /// </summary>
         private Color GetRandomColor() {
-            Random RandomNum_First, RandomNum_Sencond;
-            DateTime mDate;
+            Random RandomNum_First, RandomNum_Second;
             int intRed, intGreen, intBlue, intDiff;
-            mDate = DateTime.Now;
-            long longSeed = mDate.Ticks;
-            RandomNum_First = new Random((int)longSeed);
+            RandomNum_First = new Random((int)DateTime.Now.Ticks);
             // Sleeps 0 to 29 ms before a second Ticks seed is taken. This runs once per character
             // plus once at the start of Make.
             Thread.Sleep(RandomNum_First.Next(30));
-            RandomNum_Sencond = new Random((int)DateTime.Now.Ticks);
+            RandomNum_Second = new Random((int)DateTime.Now.Ticks);
             intRed = RandomNum_First.Next(156);
-            intGreen = RandomNum_Sencond.Next(156);
+            intGreen = RandomNum_Second.Next(156);
             intDiff = intRed + intGreen > 256 ? 0 : 256 - intRed - intGreen;
-            intDiff = intDiff > 156 ? 156 : intDiff;
-            intBlue = intDiff;
+            intBlue = intDiff > 156 ? 156 : intDiff;
             return Color.FromArgb(intRed, intGreen, intBlue);
         }
     }

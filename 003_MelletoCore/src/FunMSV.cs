@@ -11,14 +11,14 @@ public class FunMSV
     /// Sends one UTF-8 HTML message to a single recipient and returns the error text from a failed
     /// send, or an empty string when it succeeds.
     /// </summary>
-    public string Send(string sPost, string sName, string sText, string sFile, string sHost, int sPort, bool sSafe, string sUser, string sPass, string sForm, string sMail)
+    public string Send(string sPost, string sName, string sText, string sFile, string sHost, int iPort, bool bSafe, string sUser, string sPass, string sFrom, string sMail)
     {
         var result = string.Empty;
         var mms = new MailMessage();
         mms.SubjectEncoding = Encoding.UTF8;
         mms.IsBodyHtml = true;
         mms.BodyEncoding = Encoding.UTF8;
-        mms.From = new MailAddress(sMail, sForm, Encoding.UTF8);
+        mms.From = new MailAddress(sMail, sFrom, Encoding.UTF8);
         mms.To.Add(new MailAddress(sPost));
         mms.Subject = sName;
         mms.Body = sText;
@@ -30,8 +30,8 @@ public class FunMSV
         var sm = new SmtpClient()
         {
             Host = sHost,
-            Port = sPort,
-            EnableSsl = sSafe,
+            Port = iPort,
+            EnableSsl = bSafe,
             UseDefaultCredentials = false,
             Credentials = new NetworkCredential(sUser, sPass)
         };

@@ -11,7 +11,6 @@ namespace Melleto.Core
         /// True only when the URL returns a non-empty body. A WebException counts as false.
         /// </summary>
         public bool NoticeLook(string strUrl) {
-            bool result = false;
             string retVal = string.Empty;
             try {
                 using (WebClient mClient = new WebClient()) {
@@ -19,9 +18,7 @@ namespace Melleto.Core
                 }
             } catch (WebException) {
             }
-            if (!String.IsNullOrEmpty(retVal))
-                result = true;
-            return result;
+            return !String.IsNullOrEmpty(retVal);
         }
 
         /// <summary>

@@ -19,32 +19,32 @@ namespace Melleto.Core
         /// <summary>
         /// A missing node yields an empty string, which each typed getter passes to its parser.
         /// </summary>
-        private string GetNoteValue(string sVal) {
-            XmlNode oNote = _Document.SelectSingleNode(sVal);
-            if (oNote != null)
-                return oNote.InnerText;
+        private string GetNodeValue(string sVal) {
+            XmlNode oNode = _Document.SelectSingleNode(sVal);
+            if (oNode != null)
+                return oNode.InnerText;
             return string.Empty;
         }
         
         public int GetIntValue(string sVal) {
-            return SiteFun.ParseInt(GetNoteValue(sVal));
+            return SiteFun.ParseInt(GetNodeValue(sVal));
         }
 
         public string GetStrValue(string sVal) {
-            return SiteFun.ParseStr(GetNoteValue(sVal));
+            return SiteFun.ParseStr(GetNodeValue(sVal));
         }
 
         public bool GetBolValue(string sVal) {
-            return SiteFun.ParseBol(GetNoteValue(sVal));
+            return SiteFun.ParseBol(GetNodeValue(sVal));
         }
 
         public DateTime GetDteValue(string sVal) {
-            return SiteFun.ParseDte(GetNoteValue(sVal));
+            return SiteFun.ParseDte(GetNodeValue(sVal));
         }
 
         public Stream GetStmValue(string sVal) {
             // The node text must be valid Base64.
-            return new MemoryStream(Convert.FromBase64String(GetNoteValue(sVal)));
+            return new MemoryStream(Convert.FromBase64String(GetNodeValue(sVal)));
         }
     }
 }

@@ -249,7 +249,7 @@ namespace Melleto.Core.TemParser
 			
 			// Include tags are expanded once, before parsing. Regex.Replace does not rescan the
 			// text it inserts, so INCLUDE tags inside an included file stay as they are.
-			skinText = Regex.Replace(skinText, IncPat, RunParseHanlder, RegexOptions.IgnoreCase);
+			skinText = Regex.Replace(skinText, IncPat, RunParseHandler, RegexOptions.IgnoreCase);
 		
 			return Parse(skinText);
 		}
@@ -273,7 +273,7 @@ namespace Melleto.Core.TemParser
 			return File.ReadAllText(sSFN, Encoding.UTF8);
 		}
 
-		private string RunParseHanlder(Match token)
+		private string RunParseHandler(Match token)
 		{
 			string include = token.Groups["INCLUDE"].Value;
 			if (!string.IsNullOrEmpty(include))

@@ -57,9 +57,9 @@ namespace Melleto.Core.TenParser {
                         // holds the ELSE branch.
                         if (!(curr.Content is ConSkinNode))
                             throw new Exception("无效的 ELSE 模块");
-                        string bol = String.Format("!{0}", curr.Content.Value);
+                        string negated = String.Format("!{0}", curr.Content.Value);
                         curr = curr.Parent;
-                        curr = curr.AddChild(new ConSkinNode(bol));
+                        curr = curr.AddChild(new ConSkinNode(negated));
                     }
                 }
                 if (lan.Length > 0) {
@@ -81,7 +81,7 @@ namespace Melleto.Core.TenParser {
         public SkinTree<SkinNode> Parse(string strSkinname, string strFilename) {
             _SkinName = strSkinname;
             string strSkinText = GetSkinText(strFilename);
-            strSkinText = Regex.Replace(strSkinText,IncPat, RunParseHanlder,RegexOptions.IgnoreCase);
+            strSkinText = Regex.Replace(strSkinText,IncPat, RunParseHandler,RegexOptions.IgnoreCase);
             return Parse(strSkinText);
         }
 
@@ -91,22 +91,22 @@ namespace Melleto.Core.TenParser {
         /// </summary>
         private string GetSkinText(string strFileName) {
             string baseDir = Path.Combine(SiteDat.Router, "Themes");
-            string updDir = Path.Combine(baseDir, _SkinName);
-            string inpFile = Path.Combine(updDir, strFileName);
-            if (!File.Exists(inpFile)) {
-                updDir = Path.Combine(baseDir, "Default");
-                inpFile = Path.Combine(updDir, strFileName);
+            string skinDir = Path.Combine(baseDir, _SkinName);
+            string skinFile = Path.Combine(skinDir, strFileName);
+            if (!File.Exists(skinFile)) {
+                skinDir = Path.Combine(baseDir, "Default");
+                skinFile = Path.Combine(skinDir, strFileName);
             }
-            return File.ReadAllText(inpFile, Encoding.UTF8);
+            return File.ReadAllText(skinFile, Encoding.UTF8);
         }
 
         /// <summary>
         /// An empty include name removes the comment.
         /// </summary>
-        private string RunParseHanlder(Match token) {
-            string inpFile = token.Groups["INCLUDE"].Value;
-            if (!String.IsNullOrEmpty(inpFile)) {
-                return GetSkinText(inpFile);
+        private string RunParseHandler(Match token) {
+            string include = token.Groups["INCLUDE"].Value;
+            if (!String.IsNullOrEmpty(include)) {
+                return GetSkinText(include);
             } else {
                 return string.Empty;
             }
