@@ -13,8 +13,8 @@ namespace Melleto.Core
             HttpException oError = sError as HttpException;
             HttpResponse oResponse = HttpContext.Current.Response;
             string fileName;
-            // The code is read from the outer exception before GetBaseException below unwraps it, because the
-            // base exception may no longer be the HttpException.
+            // The code is read from the outer exception before GetBaseException below unwraps it,
+            // because the base exception may no longer be the HttpException.
             if (oError != null && oError.GetHttpCode() == 404) {
                 fileName = Path.Combine(Path.Combine(SiteDat.Router, "Themes"), "Error404.htm");
                 oResponse.Clear();
